@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DestroyOnTouch : MonoBehaviour
+{
+    private void OnCollisionEnter(Collision other)
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.SocialPlatforms.GameCenter;
+using UnityEngine.UI;
+
+/// <summary>
+/// Popup that takes CheatData; all of its behaviour comes from PopupMenu.
+/// </summary>
+public class MenuCheat : PopupMenu<CheatData>
+{
+}

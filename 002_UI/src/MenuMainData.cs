@@ -1,0 +1,6 @@
+/// <summary>
+/// Main menu needs no setup values; the type only satisfies IMenuData.
+/// </summary>
+public class MenuMainData : IMenuData
+{
+}
