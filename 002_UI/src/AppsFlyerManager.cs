@@ -1,5 +1,4 @@
 using UnityEngine;
-using AppsFlyersSDK;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 

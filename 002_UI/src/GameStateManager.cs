@@ -150,7 +150,7 @@ public class GameStateManager : Singleton<GameStateManager>
 
 			ResetManager.Instance.Reset();
 
-			AudioManager.Instance.SetGameState(Core.AudioManager.GameState.GAMESTATE_GAMEPLAY_START);
+			AudioManager.Instance.SetGameState(AudioManager.GameState.GAMESTATE_GAMEPLAY_START);
 		}
 	}
 
@@ -196,7 +196,7 @@ public class GameStateManager : Singleton<GameStateManager>
 
 	public void LoadTitle()
 	{
-		AudioManager.Instance.SetGameState(Core.AudioManager.GameState.GAMESTATE_MENU);
+		AudioManager.Instance.SetGameState(AudioManager.GameState.GAMESTATE_MENU);
 		StartCoroutine(ChangeScene("Scenes/MainMenu", null));
 	}
 
@@ -212,7 +212,7 @@ public class GameStateManager : Singleton<GameStateManager>
 			CoffeeAdManager.WatchInterstitialAd(CurrentLevelData.WorldID);
 		}
 		m_Hint = false;
-		AudioManager.Instance.SetGameState(Core.AudioManager.GameState.GAMESTATE_MENU);
+		AudioManager.Instance.SetGameState(AudioManager.GameState.GAMESTATE_MENU);
 		StartCoroutine(ChangeScene("Scenes/MainMenu"));
 	}
 

@@ -1,9 +1,10 @@
-using Boo.Lang;
+using System.Collections.Generic;
 using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
+using UI;
 
 /// <summary>
 /// Runs one level. It gathers the level objects, tracks which mugs are still unfilled and which

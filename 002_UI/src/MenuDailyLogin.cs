@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using SgLib;
 using Newtonsoft.Json;
 
 public class MenuDailyLogin : PopupMenu<NullMenuData>

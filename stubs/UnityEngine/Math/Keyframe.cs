@@ -1,0 +1,33 @@
+// Stand-in for Unity's UnityEngine.Keyframe (the engine is not on this machine).
+using System;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// One key of an AnimationCurve: a time, a value and the slopes coming in and going out.
+    /// </summary>
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+        public float inTangent;
+        public float outTangent;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+            inTangent = 0f;
+            outTangent = 0f;
+        }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+    }
+}
