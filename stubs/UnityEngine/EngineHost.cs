@@ -227,7 +227,7 @@ namespace UnityEngine
                     continue;
                 if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                 {
-                    if (owner == null || depth > 2)
+                    if (owner == null || depth > 1)
                         continue;
                     GameObject child = new GameObject(f.Name, true);
                     child.transform.SetParent(owner.transform, false);
