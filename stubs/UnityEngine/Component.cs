@@ -85,6 +85,11 @@ namespace UnityEngine
             return m_GameObject.GetComponentInParent<T>();
         }
 
+        public T[] GetComponentsInParent<T>()
+        {
+            return m_GameObject.GetComponentsInParent<T>();
+        }
+
         public void SendMessage(string methodName)
         {
             m_GameObject.SendMessage(methodName);

@@ -237,6 +237,17 @@ namespace UnityEngine
             return default(T);
         }
 
+        public T[] GetComponentsInParent<T>()
+        {
+            List<T> found = new List<T>();
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                if (t.gameObject.activeInHierarchy)
+                    found.AddRange(t.gameObject.GetComponents<T>());
+            }
+            return found.ToArray();
+        }
+
         public void SendMessage(string methodName)
         {
             foreach (Component c in ComponentList.ToArray())

@@ -1,0 +1,8 @@
+// Stand-in for Unity's UnityEngine.EventSystems.UIBehaviour (the engine is not on this machine): the
+// base of the UI components.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+    }
+}
