@@ -53,6 +53,7 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Resources.Reset();
             SceneManagement.SceneManager.Reset(firstScene);
+            Networking.UnityWebRequest.Reset();
             Resetting?.Invoke();
         }
 
@@ -72,6 +73,7 @@ namespace UnityEngine
         {
             Time.Advance(deltaTime);
             SceneManagement.SceneManager.ProcessPending();
+            Networking.UnityWebRequest.Pump();
             RunStarts();
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
             {

@@ -1,0 +1,21 @@
+// Stand-in for Unity's UnityEngine.WWWForm (the engine is not on this machine): keeps the fields
+// of a form POST, sent URL-encoded by UnityWebRequest.Post.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class WWWForm
+    {
+        internal readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value)
+        {
+            m_Fields.Add(new KeyValuePair<string, string>(fieldName, value));
+        }
+
+        public void AddField(string fieldName, int i)
+        {
+            AddField(fieldName, i.ToString());
+        }
+    }
+}
