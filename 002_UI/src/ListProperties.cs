@@ -32,8 +32,7 @@ public class ListPropertyDB : DataBase<ListProperties, ListPropertyDB>
     /// <returns></returns>
     public static List<string> GetList(string id)
     {
-        // The lookup runs before the null check on id.
         ListProperties val = ListPropertyDB.Get(id);
-        return id == null ? null : val.Vals;
+        return val == null ? null : val.Vals;
     }
 }
