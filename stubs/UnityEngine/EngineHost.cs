@@ -52,6 +52,9 @@ namespace UnityEngine
             Screen.Reset();
             PlayerPrefs.Reset();
             Resources.Reset();
+            Input.Reset();
+            Shader.Reset();
+            QualitySettings.Reset();
             SceneManagement.SceneManager.Reset(firstScene);
             Resetting?.Invoke();
         }
@@ -67,7 +70,7 @@ namespace UnityEngine
             s_Destroy.Add((obj, Time.time + delay));
         }
 
-        /// <summary>Runs one frame: scene loads, Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>Runs one frame: scene loads, Start, FixedUpdate and the physics step, Update, coroutines, Invoke, LateUpdate, end of frame, Destroy.</summary>
         public static void Step(float deltaTime = 1f / 60f)
         {
             Time.Advance(deltaTime);
@@ -77,6 +80,7 @@ namespace UnityEngine
             {
                 Time.fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
+                PhysicsHost.Simulate(Time.fixedDeltaTime);
                 ResumeCoroutines(Phase.FixedUpdate);
             }
             RunStarts();
@@ -100,6 +104,7 @@ namespace UnityEngine
             }
             s_Behaviours.RemoveAll(mb => mb.m_Destroyed);
             s_Tracked.RemoveWhere(mb => mb.m_Destroyed);
+            Input.EndFrame();
         }
 
         /// <summary>Runs frames until the condition holds; false if it did not within maxFrames.</summary>

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// A bit mask of layers. Layer names come from a static table holding Unity's built-in
-    /// layers; a name not yet known is given the next free index from 8 (up to 31).
+    /// layers and the game's "Line" (17); a name not yet known is given the next free index from 8 (up to 31).
     /// </summary>
     [Serializable]
     public struct LayerMask
@@ -94,6 +94,8 @@ namespace UnityEngine
             names[2] = "Ignore Raycast";
             names[4] = "Water";
             names[5] = "UI";
+            // The game's own layer: LineDrawer puts its line colliders on 17 and Mug reads it as "Line".
+            names[17] = "Line";
             return names;
         }
     }
