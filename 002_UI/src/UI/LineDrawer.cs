@@ -6,7 +6,6 @@ namespace UI
     using System.Collections;
     using Core;
     using Core.UI;
-    using Unity.Collections;
     using UnityEngine;
     using UnityEngine.Serialization;
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Canvas (the engine is not on this machine): keeps the sorting and
+// Stand-in for Unity's UnityEngine.Canvas and RectTransformUtility (the engine is not on this machine): keeps the sorting and
 // render mode that the game sets and reads; nothing is drawn.
 namespace UnityEngine
 {
@@ -15,6 +15,7 @@ namespace UnityEngine
         [SerializeField] RenderMode m_RenderMode;
         [SerializeField] bool m_OverrideSorting;
         [SerializeField] int m_SortingOrder;
+        [SerializeField] Camera m_WorldCamera;
 
         public RenderMode renderMode
         {
@@ -32,6 +33,33 @@ namespace UnityEngine
         {
             get { return m_SortingOrder; }
             set { m_SortingOrder = value; }
+        }
+
+        public Camera worldCamera
+        {
+            get { return m_WorldCamera; }
+            set { m_WorldCamera = value; }
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        /// <summary>Where the ray from the camera through a screen point meets the plane of the rectangle.</summary>
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            Ray ray = cam != null ? cam.ScreenPointToRay(screenPoint) : new Ray(new Vector3(screenPoint.x, screenPoint.y, -100f), Vector3.forward);
+            Vector3 normal = rect.rotation * Vector3.forward;
+            float along = Vector3.Dot(ray.direction, normal);
+            worldPoint = Vector2.zero;
+            if (Mathf.Abs(along) < 1e-6f)
+                return false;
+            worldPoint = ray.origin + ray.direction * (Vector3.Dot(rect.position - ray.origin, normal) / along);
+            return true;
+        }
+
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+        {
+            return cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : (Vector2)worldPoint;
         }
     }
 }
