@@ -114,7 +114,8 @@ public class MenuLevelEnd : FullscreenMenu<LevelEndMenuData>, IMenuAdController,
         // Read before any chest is created below. When a chest is already claimable, star
         // increments are not animated.
         var chestAvailabile = m_Chest != null && m_Chest.CanClaim();
-        var isFrontMenu = MenuState == GameMenu.MenuStateEnum.FrontMenu;
+        // OnSetup runs before Setup sets the state, so a menu newly opened in front is still Closed.
+        var isFrontMenu = MenuState == GameMenu.MenuStateEnum.Closed;
 
         if (m_Result)
         {

@@ -131,7 +131,7 @@ public class MenuPurchaseConfirmation : PopupMenu<PurchaseConfirmationData>
     //----------------
     public void ClickBuy()
     {
-        if (m_MenuState == MenuStateEnum.CLOSED) return;    // Block multiple button presses
+        if (m_MenuState == MenuStateEnum.Closed) return;    // Block multiple button presses
 
         if(m_CanPurchase)
         {
