@@ -77,12 +77,12 @@ public class AccountManager : Singleton<AccountManager>
         if (socialAcct == null)
         {
             Debug.Log("AccountManager.Initialize() No social account found, create a new user");
-            Singleton<ServerManager>.Instance.Send(msg, OnInitialize);
+            Singleton<ServerManager>.Instance.Send<ServerUserDataPayload>(msg, OnInitialize);
         }
         else if (Application.isEditor)
         {
             Debug.Log("AccountManager.Initialize() Ignore social linking in editor");
-            Singleton<ServerManager>.Instance.Send(msg, OnInitialize);
+            Singleton<ServerManager>.Instance.Send<ServerUserDataPayload>(msg, OnInitialize);
         }
         else
         {
@@ -92,7 +92,7 @@ public class AccountManager : Singleton<AccountManager>
 
             Debug.Log("AccountManager.Initialize() Social account found, create a new user and try to recover their saved data");
             // Unlike OnInitialize, this reply also restores the player's data.
-            Singleton<ServerManager>.Instance.Send(msg, OnInitializeSocial);
+            Singleton<ServerManager>.Instance.Send<ServerUserDataPayload>(msg, OnInitializeSocial);
         }
     }
 
@@ -167,6 +167,6 @@ public class AccountManager : Singleton<AccountManager>
 
         // trying to get user id on server for 0 player
         ServerMessage msg = new ServerMessage("user.create");
-        Singleton<ServerManager>.Instance.Send(msg, OnCreateUser);
+        Singleton<ServerManager>.Instance.Send<ServerUserDataPayload>(msg, OnCreateUser);
     }
 }

@@ -73,10 +73,11 @@ public class DailyResetManager : Singleton<DailyResetManager>
 
     void GotTime(ServerDatePayload payload)
     {
-        if(payload.success)
+        if(payload != null && payload.success)
         {
             m_CachedRealTimeSinceStartup = Time.realtimeSinceStartup;
             m_TimeFromServer = DateTime.Parse(payload.time);
+            CheckDailyTime();
         }
     }
 

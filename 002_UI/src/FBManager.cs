@@ -52,6 +52,7 @@ public class FBManager : Singleton<FBManager>
         if (!FB.IsLoggedIn)
         {
             Debug.Log("Starting FB login");
+            Init();
             //Scopes: https://developers.facebook.com/docs/facebook-login/permissions
             FB.LogInWithReadPermissions(new List<string>(){"public_profile", "email"}, FacebookAuthCallback);
         }
@@ -66,8 +67,8 @@ public class FBManager : Singleton<FBManager>
 
             TALDAVIO.SocialLinkedAccount linkedAccount = new TALDAVIO.SocialLinkedAccount();
             linkedAccount.m_PlatformString = "FB";
-            linkedAccount.m_PlatformID = token.ToString();
-            linkedAccount.m_UserName = token.ToString();
+            linkedAccount.m_PlatformID = token.UserId;
+            linkedAccount.m_UserName = token.UserId;
 
             //Auto check for account linking
             Singleton<AccountManager>.Instance.OnSocialLink(linkedAccount);

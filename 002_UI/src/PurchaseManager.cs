@@ -50,14 +50,14 @@ public class PurchaseManager : Singleton<PurchaseManager>
 
 		ServerManager.Instance.Send<ServerReceiptValidationPayload>(message, (payload)=>
 			{
-				if (payload.iap_success)
+				if (payload != null && payload.iap_success)
 				{
 					IAPData iapData = IAPDataDB.ByProductID(id);
 					StoreData storeData = StoreDataDB.ByIAPID(iapData.ProductID);
 					PurchaseIAPSuccess();
 					AnalyticsManager.Instance.SendIAPPurchaseSuccessEvent(source, storeData);
 				}
-				else 
+				else if (payload != null)
 				{
 					OkayPopupData data = new OkayPopupData();
 					data.m_Desc = "Purchase";
