@@ -241,7 +241,16 @@ public class StarChest : BaseChest
 [System.Serializable]
 public class TimeChest : BaseChest
 {
+    [JsonProperty("OpenTime")]
     double m_OpenTime;
+
+    /// <summary>
+    /// Loading keeps the saved open time and needs no server time.
+    /// </summary>
+    [JsonConstructor]
+    TimeChest()
+    {
+    }
 
     public TimeChest(ChestData data)
     {
@@ -278,13 +287,19 @@ public class TimeChest : BaseChest
     {
     }
 
+    /// <summary>
+    /// The share of the OpenAmount hours gone by, from 0 to 1.
+    /// </summary>
     public override float Progress()
     {
-        return Mathf.Min(1, (float)(m_OpenTime / Singleton<DailyResetManager>.Instance.CurrentServerTimeInLocal().TotalSeconds()));
+        return Mathf.Clamp01(1f - CurrentVal() / (m_Data.OpenAmount * 3600f));
     }
 
+    /// <summary>
+    /// Seconds left until the chest opens, 0 once it can be claimed.
+    /// </summary>
     public override int CurrentVal()
     {
-        return Mathf.Max(0);
+        return Mathf.Max(0, (int)(m_OpenTime - Singleton<DailyResetManager>.Instance.CurrentServerTimeInLocal().TotalSeconds()));
     }
 }

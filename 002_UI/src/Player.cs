@@ -76,12 +76,14 @@ public class Player
 	}
 
 	/// <summary>
-	/// Reads the field directly, so saving never triggers a load from storage.
+	/// Reads the field directly, so saving never triggers a load from storage. The wallet is then
+	/// queued for the server.
 	/// </summary>
 	public static void SavePlayer()
 	{
         string json = JsonConvert.SerializeObject(s_CurrentUser, Formatting.Indented);
         Debug.Log("PlayerDataManager.SavePlayer()\n" + json);
         PlayerPrefs.SetString(USER_PLAYER_PREF, json);
+        Singleton<ServerData>.Instance.SetCurrentUserDirty();
 	}
 }
