@@ -59,7 +59,7 @@ public class LiquidBase : MonoBehaviour
 
         // Below Medium no trail is created and m_Trail stays null; every later trail call checks
         // for that.
-        if (QualityManager.Setting < eQualityMode.Medium)
+        if (QualityManager.Setting < QualityManager.QualitySetting.Medium)
         {
             foreach (var particle in m_TrailProperties.particles)
             {

@@ -85,9 +85,9 @@ public class RenderTextureManager : MonoBehaviour
 
         // At LOW quality the normal texture is never created, so GetParticleNormalTexture returns
         // null.
-        var liquidMaterial = QualityManager.Setting > QUALITY.LOW ? m_LiquidMaterial : m_LiquidMaterialNoNormals; ;
+        var liquidMaterial = QualityManager.Setting > QualityManager.QualitySetting.Low ? m_LiquidMaterial : m_LiquidMaterialNoNormals; ;
         liquidMaterial.SetTexture("_RenderTex1", m_RenderTexture);
-        if (QualityManager.Setting > QUALITY.LOW)
+        if (QualityManager.Setting > QualityManager.QualitySetting.Low)
         {
             m_NormalRenderTexture = new RenderTexture(Screen.width, Screen.height, 0, RenderTextureFormat.ARGB32);
             m_NormalRenderTexture.Create();
@@ -142,7 +142,7 @@ public class RenderTextureManager : MonoBehaviour
             debugQuad01.gameObject.SetActive(true);
 
 
-            if (QualityManager.Setting > QUALITY.LOW)
+            if (QualityManager.Setting > QualityManager.QualitySetting.Low)
             {
                 m_RenderTextureNormalDebugMaterial.SetTexture("_MainTex", m_NormalRenderTexture);
                 var debugQuad02 = Instantiate(m_SourceQuad);
