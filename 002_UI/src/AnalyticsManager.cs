@@ -78,6 +78,8 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
                 }
             }
 
+            Application.logMessageReceived += HandleLog;
+
             // On a relaunch, a pause timestamp saved in the previous run can close that session
             // first (see SendSessionStartEvent).
             SendSessionStartEvent("New Session");
@@ -499,7 +501,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         {
             itemsGiven.AppendFormat(" {0}", i);
         }
-        eventDict.Add("items_given"     ,itemsGiven);
+        eventDict.Add("items_given"     ,itemsGiven.ToString());
         eventDict.Add("item_name"       ,item.Name);
 
         // Only TotalUSDSpent grows here. Cash spending is added in SendPurchaseSuccessEvent.
@@ -560,7 +562,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         {
             itemsGiven.AppendFormat(" {0}", i);
         }
-        eventDict.Add("items_given",        itemsGiven);
+        eventDict.Add("items_given",        itemsGiven.ToString());
         eventDict.Add("item_name",          item.Name);
 
         m_Data.TotalCashSpent += item.CostCash;

@@ -28,7 +28,7 @@ public class PlaySoundBehaviour : StateMachineBehaviour
         // frame fires once per loop.
         if (stateInfo.normalizedTime % 1f >= startTime && m_lastTime < startTime)
         {
-            AudioManager.Instance.PlaySound(soundId);
+            sound = AudioManager.Instance.PlaySound(soundId);
         }
         m_lastTime = stateInfo.normalizedTime % 1f;
     }
