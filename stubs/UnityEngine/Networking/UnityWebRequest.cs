@@ -34,7 +34,8 @@ namespace UnityEngine.Networking
 
         /// <summary>
         /// In-process server stand-ins, by host ("ip-api.com") or URL prefix ("https://x.example/api/");
-        /// the longest match answers with a status code and a body. Cleared at EngineHost.Reset.
+        /// the longest match answers with a status code and a body, or with status 0 while it has no answer
+        /// yet (the request stays pending and asks again next frame). Cleared at EngineHost.Reset.
         /// </summary>
         public static readonly Dictionary<string, Func<WebRequestInfo, (long code, string text)>> Handlers = new Dictionary<string, Func<WebRequestInfo, (long code, string text)>>();
 
@@ -126,6 +127,8 @@ namespace UnityEngine.Networking
             {
                 if (request.m_SentFrame >= Time.frameCount || (request.m_Task != null && !request.m_Task.IsCompleted))
                     continue;
+                if (request.m_Handler != null && !request.Ask())
+                    continue;
                 s_Pending.Remove(request);
                 request.Finish();
             }
@@ -140,22 +143,27 @@ namespace UnityEngine.Networking
                 else
                     SetNetworkError(m_Task.Exception?.GetBaseException().Message ?? "Request aborted");
             }
-            else if (m_Handler != null)
-            {
-                WebRequestInfo info = new WebRequestInfo { Method = method, Url = url };
-                if (m_Form != null)
-                {
-                    foreach (KeyValuePair<string, string> field in m_Form.m_Fields)
-                        info.Form[field.Key] = field.Value;
-                }
-                (long code, string text) answer = m_Handler(info);
-                SetResponse(answer.code, answer.text, new HttpResponseMessage((HttpStatusCode)answer.code).ReasonPhrase);
-            }
-            else
+            else if (m_Handler == null)
             {
                 SetNetworkError("Cannot resolve destination host");
             }
             m_Operation.Complete();
+        }
+
+        /// <summary>Asks the stand-in; false while it has no answer yet (status 0: the request stays pending, as on a slow network).</summary>
+        bool Ask()
+        {
+            WebRequestInfo info = new WebRequestInfo { Method = method, Url = url };
+            if (m_Form != null)
+            {
+                foreach (KeyValuePair<string, string> field in m_Form.m_Fields)
+                    info.Form[field.Key] = field.Value;
+            }
+            (long code, string text) answer = m_Handler(info);
+            if (answer.code == 0)
+                return false;
+            SetResponse(answer.code, answer.text, new HttpResponseMessage((HttpStatusCode)answer.code).ReasonPhrase);
+            return true;
         }
 
         void SetResponse(long code, string text, string reason)
