@@ -29,7 +29,7 @@ public class EndLevelStarVibrator : MonoBehaviour
         m_Shown++;
         if (m_Shown <= m_Stars)
         {
-            MMVibrationManager.Haptic(m_Bonus && m_Shown == m_Stars ? HapticTypes.Success : HapticTypes.LightImpact);
+            VibrationHelper.Vibrate(m_Bonus && m_Shown == m_Stars ? HapticTypes.Success : HapticTypes.LightImpact);
         }
     }
 }
