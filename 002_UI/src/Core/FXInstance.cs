@@ -17,7 +17,7 @@ namespace Core
         private bool m_AutoStop;
         private float m_StopTime;
 
-        public bool InUse
+        internal bool InUse
         {
             get { return m_InUse; }
         }
