@@ -112,7 +112,7 @@ public class StartSceneManager : MonoBehaviour
         {
             // Request and wait for the endpoint.json
             yield return webRequest.SendWebRequest();
-            if (webRequest.isNetworkError)
+            if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 Debug.Log("Error: " + webRequest.error);
             }
