@@ -26,12 +26,15 @@ public class Clamp : LevelObject
     // Start is called before the first frame update
     void Start()
     {
-        m_HeldObject.LockPhysics();
+        m_HeldObject.Freeze();
     }
 
     public void LevelStart()
     {
         m_StartTriggered = true;
+        // LevelManager releases every DelayPhysics just before this call, so the held object is
+        // locked again until the delay runs out.
+        m_HeldObject.Freeze();
     }
 
     private void Update()
@@ -51,7 +54,7 @@ public class Clamp : LevelObject
                     m_Anim.SetTrigger(m_TriggerName);
                 }
 
-                m_HeldObject.UnlockPhysics();
+                m_HeldObject.setBody();
                 // Clearing the flag stops the timer, so the unlock happens only once until Reset.
                 m_StartTriggered = false;
             }
@@ -70,6 +73,6 @@ public class Clamp : LevelObject
 
         m_Timer = 0;
         m_StartTriggered = false;
-        m_HeldObject.LockPhysics();
+        m_HeldObject.Freeze();
     }
 }

@@ -14,7 +14,7 @@ public class DelayPhysics : LevelObject
         Freeze();
     }
 
-    void Freeze()
+    public void Freeze()
     {
         Rigidbody2D rbody = GetComponent<Rigidbody2D>();
 

@@ -345,6 +345,7 @@ public class LevelManager : MonoBehaviour
         {
             delay.setBody();
         }
+        foreach (Clamp clamp in FindObjectsOfType<Clamp>()) { clamp.LevelStart(); }
 
         foreach (LevelStateAnimation lsa in m_AnimObjects)
         {

@@ -38,7 +38,7 @@ public class LiquidDeleter : MonoBehaviour
 			for (int iDel = 0, iDelCount = m_ToDelete.Count; iDel < iDelCount; ++iDel)
 			{
 				m_ObjectsContactTime.Remove(m_ToDelete[iDel]);
-				Destroy(m_ToDelete[iDel].gameObject);
+				LiquidManager.DestroyLiquidParticle(m_ToDelete[iDel].gameObject, true);
 			}
 
 			m_ToDelete.Clear();
@@ -60,7 +60,7 @@ public class LiquidDeleter : MonoBehaviour
 			}
 			else
 			{
-				Destroy(liquid.gameObject);
+				LiquidManager.DestroyLiquidParticle(liquid.gameObject, true);
 			}
 		}
 	}
