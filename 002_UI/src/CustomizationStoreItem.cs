@@ -154,8 +154,9 @@ public class CustomizationStoreItem : StoreItem
     {
         if(m_CustData != null)
         {
-            // A purchase started in ClickItem is equipped on the next refresh, once only.
-            if (m_PurchaseAttempt)
+            // A purchase started in ClickItem is equipped, once only, on the first refresh that
+            // finds it owned: the refresh for the cash taken comes before the item is given.
+            if (m_PurchaseAttempt && Player.UserWallet.GetItemCount(m_CustData.ID) > 0)
             {
                 CustomizationManager.Instance.TryEquip(m_CustData);
                 m_PurchaseAttempt = false;

@@ -11,7 +11,9 @@ public class MiniStoreItem : StoreItem
     if (this.m_Data.CostCash > 0 && !Player.UserWallet.CanAffordItem(this.m_Data.CostCash))
     {
       OORData normalData = new OORData();
-      normalData.m_CompleteCallback = this.m_PostPurchaseAction;
+      // No completion callback: the menu for the cash is this same MenuOutOfResources set up
+      // again, and handing it m_PostPurchaseAction (its own PurchaseComplete) made it call itself
+      // without end once the cash came in. It now closes then.
       normalData.m_ItemID = PlayerWallet.CASHITEMID;
       // Asks only for the shortfall, e.g. cost 500 with 320 held asks for 180.
       normalData.m_RequiredCount = this.m_Data.CostCash - Player.UserWallet.GetCashAmount();

@@ -54,6 +54,10 @@ public class StoreTabMenuItem : MonoBehaviour
       if (flag)
         this.m_AlertText.text = Player.UserWallet.GetItemCount(this.m_AlertItemId).ToString();
       ((Component) this.m_ItemPrefab).gameObject.SetActive(false);
+      // Pooled entries are hidden first, so one left over when the list shrinks (NoAds once bought)
+      // does not stay as a stale copy.
+      foreach (StoreItem entry in this.m_Entries)
+        entry.gameObject.SetActive(false);
       foreach (StoreData data in storeDataList)
       {
         // NoAds is left out once bought, and data not marked visible is skipped.
