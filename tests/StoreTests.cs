@@ -12,6 +12,12 @@ public class StoreTests : GameTest
 {
     public StoreTests()
     {
+        Stage();
+    }
+
+    /// <summary>A new player online, and the scene's currency burst.</summary>
+    internal static void Stage()
+    {
         Player.SetPlayerData(null);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         EngineHost.Build<CurrencyExplosionManager>("Currency", c =>
