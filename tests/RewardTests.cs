@@ -16,6 +16,12 @@ public class RewardTests : GameTest
         Stage();
     }
 
+    public override void Dispose()
+    {
+        base.Dispose();
+        Unstage();
+    }
+
     /// <summary>The game server answers, and billing knows the products.</summary>
     static void Billing()
     {

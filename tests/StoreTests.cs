@@ -15,6 +15,21 @@ public class StoreTests : GameTest
         Stage();
     }
 
+    public override void Dispose()
+    {
+        base.Dispose();
+        Unstage();
+    }
+
+    /// <summary>
+    /// Customization tiles add their equip handler at every store opening and remove one copy when
+    /// destroyed; the copies left on the static event are dropped.
+    /// </summary>
+    internal static void Unstage()
+    {
+        typeof(CustomizationManager).GetField("m_EquipmentChanged", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+    }
+
     /// <summary>A new player online, and the scene's currency burst.</summary>
     internal static void Stage()
     {
@@ -325,5 +340,20 @@ public class StoreTests : GameTest
         Assert.Equal(300, Wallet.GetCashAmount());
         Assert.False(oor.gameObject.activeSelf);
         Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void ASecondPressWhileTheConfirmationClosesBuysNothingMore()
+    {
+        MenuPurchaseConfirmation confirm = EngineHost.Build<MenuPurchaseConfirmation>("Confirm", c => Get<Text>(c, "m_Cost").gameObject.AddComponent<Shadow>());
+        Wallet.AddItemToInventory(PlayerWallet.CASHITEMID, 1000);
+        MenuStore store = OpenStore(2);
+        Tile(store, 2, "Hint_3").ClickItem();
+        Assert.True(EngineHost.RunUntil(() => confirm.MenuState == GameMenu.MenuStateEnum.Open, 120));
+
+        confirm.ClickBuy();
+        confirm.ClickBuy();
+        Assert.Equal(700, Wallet.GetCashAmount());
+        Assert.Equal(3, Wallet.GetItemCount("Powerup_Hint"));
     }
 }

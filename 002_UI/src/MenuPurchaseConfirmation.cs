@@ -131,7 +131,9 @@ public class MenuPurchaseConfirmation : PopupMenu<PurchaseConfirmationData>
     //----------------
     public void ClickBuy()
     {
-        if (m_MenuState == MenuStateEnum.Closed) return;    // Block multiple button presses
+        // A menu still shown is never Closed, so the guard checks Closing: a second press during
+        // the close animation ran the purchase again.
+        if (m_MenuState == MenuStateEnum.Closing) return;    // Block multiple button presses
 
         if(m_CanPurchase)
         {
