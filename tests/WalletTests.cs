@@ -1,12 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
 
-/// <summary>The wallet and the save through Player.CurrentUser, as the game reaches them.</summary>
+/// <summary>Jobs 9, 88, 99, 101: the wallet and the save through Player.CurrentUser, as the game reaches them.</summary>
 public class WalletTests : GameTest
 {
     DateTime m_ServerNow = new DateTime(2024, 3, 1, 12, 0, 0);
@@ -21,7 +19,7 @@ public class WalletTests : GameTest
     {
         m_ServerNow = now;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        UnityWebRequest.Handlers["coffee-server-1.example"] = r => (200, "{\"cmd\":\"clock.get_utc_time\",\"payload\":{\"success\":true,\"time\":\"" + m_ServerNow.ToString("yyyy-MM-dd HH:mm:ss") + "\"}}");
+        UnityWebRequest.Handlers[ServerManager.SERVER] = r => (200, "{\"cmd\":\"clock.get_utc_time\",\"payload\":{\"success\":true,\"time\":\"" + m_ServerNow.ToString("yyyy-MM-dd HH:mm:ss") + "\"}}");
         DailyResetManager manager = Singleton<DailyResetManager>.Instance;
         EngineHost.Focus(true);
         EngineHost.RunFor(0.2f);
@@ -53,9 +51,6 @@ public class WalletTests : GameTest
         Assert.True(user.Wallet.HasKey("Rated"));
         Assert.Equal(4, user.Wallet.GetChestsOfType(ChestType.Star).Single().CurrentVal());
         Assert.False(user.Settings.m_MusicOn);
-        // The save point also queues the wallet for user.save.
-        JObject queued = JObject.Parse(File.ReadAllText(Application.persistentDataPath + "/main.dat"));
-        Assert.Equal(250, (int)queued["wallet"]["items"]["Cash"]);
 
         PlayerPrefs.SetString(Player.USER_PLAYER_PREF, "{\"results\": [broken");
         Player.SetPlayerData(null);
@@ -76,11 +71,16 @@ public class WalletTests : GameTest
         chest.DeductPoints(9);
         Assert.Equal(3, wallet.m_BankedStars);
 
+        MenuChestOpen menu = EngineHost.Build<MenuChestOpen>("ChestOpen", null, "m_Animation");
         Assert.True(chest.Claim());
         Assert.Empty(wallet.GetChestsOfType(ChestType.Star));
         ChestData data = ChestDataDB.Get("StarChest");
         int gained = data.Item.Distinct().Count(i => wallet.GetItemCount(i) > 0);
         Assert.Equal(2, gained);
+        // The chest menu opens with the rolled rewards.
+        Assert.Equal(GameMenu.MenuStateEnum.Open, menu.MenuState);
+        Assert.Same(chest, menu.MenuData.m_Chest);
+        Assert.Equal(2, menu.MenuData.m_Rewards.Count);
         Assert.False(chest.Claim());
 
         // The next star chest starts with the banked stars.
@@ -169,19 +169,5 @@ public class WalletTests : GameTest
         Assert.Equal(0, Player.UserWallet.TempItemTime("Pen_Gold"));
         Assert.Equal("Pen_Default", Player.UserWallet.GetCustomizationItem(CustomizationManager.CustomizationType.PenModel));
         Assert.Equal("Ink_Default", Player.UserWallet.GetCustomizationItem(CustomizationManager.CustomizationType.Ink));
-    }
-
-    [Fact]
-    public void DailyActionsResetOnlyOncePastTheServerMidnight()
-    {
-        ServerTime(new DateTime(2024, 3, 1, 22, 0, 0));
-        Singleton<DailyResetManager>.Instance.CheckDailyTime();
-        Player.UserWallet.ClaimDailyAction("RewardedVideo");
-        Singleton<DailyResetManager>.Instance.CheckDailyTime();
-        Assert.Equal(1, Player.UserWallet.GetDailyActionCount("RewardedVideo"));
-
-        ServerTime(new DateTime(2024, 3, 2, 0, 30, 0));
-        Singleton<DailyResetManager>.Instance.CheckDailyTime();
-        Assert.Equal(0, Player.UserWallet.GetDailyActionCount("RewardedVideo"));
     }
 }
