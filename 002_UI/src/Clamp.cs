@@ -71,5 +71,6 @@ public class Clamp : LevelObject
         m_Timer = 0;
         m_StartTriggered = false;
         m_HeldObject.LockPhysics();
+        base.Reset();
     }
 }

@@ -374,6 +374,8 @@ public class LevelManager : MonoBehaviour
 
         foreach (LevelObject levelObject in levelObjects)
         {
+            levelObject.CacheTransform();
+
             if (levelObject is FluidSource)
             {
                 FluidSource fluidSource = (FluidSource)levelObject;

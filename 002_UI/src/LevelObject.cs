@@ -4,7 +4,8 @@ using Core;
 using Core.UI;
 
 /// <summary>
-/// Base for level pieces. It records the transform at Start so Reset can put the piece back.
+/// Base for level pieces. LevelManager has each piece record its transform when the level starts
+/// (pieces such as Mug declare their own Start), so Reset can put the piece back.
 /// </summary>
 public class LevelObject : MonoBehaviour
 {
@@ -18,7 +19,7 @@ public class LevelObject : MonoBehaviour
     Vector3 m_Rot;
     Vector3 m_Pos;
 
-    void Start()
+    public void CacheTransform()
     {
         if (m_Trans == null)
         {

@@ -431,7 +431,7 @@ public class Mug : LevelObject
     }
 
     /// <summary>
-    /// Runs at most once per cup. Reset neither re-arms it nor restores the scale.
+    /// Runs at most once per cup. Reset does not re-arm it, though it restores the start scale.
     /// </summary>
     public void TriggerEnlarge()
     {

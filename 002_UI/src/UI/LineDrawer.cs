@@ -611,6 +611,7 @@ namespace UI
             {
                 DeleteHints();
             }
+            base.Reset();
         }
     }
 }

@@ -57,6 +57,13 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Whether the screen point, seen through the camera (null for an overlay canvas), falls inside the rectangle.</summary>
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            Vector3 world;
+            return ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out world) && rect.rect.Contains(rect.InverseTransformPoint(world));
+        }
+
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
         {
             return cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : (Vector2)worldPoint;
