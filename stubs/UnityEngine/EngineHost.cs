@@ -212,6 +212,15 @@ namespace UnityEngine
             return component;
         }
 
+        /// <summary>As Build, for one scene object holding several components (a LevelManager beside its LineDrawer).</summary>
+        public static GameObject BuildWith(string name, Type[] components, Action<GameObject> configure = null, params string[] leaveEmpty)
+        {
+            GameObject go = BuildObject(name, components, leaveEmpty, true);
+            configure?.Invoke(go);
+            go.SetLiveInScene(SceneManagement.SceneManager.GetActiveScene());
+            return go;
+        }
+
         /// <summary>Builds an object with its placeholders, not yet in a scene (a prefab asset until it is placed).</summary>
         internal static GameObject BuildObject(string name, Type[] components, string[] leaveEmpty, bool asset)
         {
