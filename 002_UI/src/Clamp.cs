@@ -74,5 +74,6 @@ public class Clamp : LevelObject
         m_Timer = 0;
         m_StartTriggered = false;
         m_HeldObject.Freeze();
+        base.Reset();
     }
 }
