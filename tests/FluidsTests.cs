@@ -247,6 +247,9 @@ public class FluidsTests : GameTest
         List<bool> bonus = new List<bool>();
         mug.setActions(m => { }, added => { }, (pos, entered) => bonus.Add(entered));
         EngineHost.Step();
+        // LevelManager has every level object record its transform when the level starts.
+        mug.CacheTransform();
+        cube.CacheTransform();
 
         cube.transform.position = new Vector3(0f, 1f, 0f);
         PhysicsHost.Trigger(mug.GetComponent<Collider2D>(), cube.GetComponent<Collider2D>());
