@@ -151,6 +151,7 @@ namespace UnityEngine
         WaitKind m_Wait;
         float m_WaitUntilTime;
         Func<bool> m_Ready;
+        int m_YieldFrame;
         internal bool m_Done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -169,7 +170,7 @@ namespace UnityEngine
         /// <summary>Whether the coroutine waits for this point of the frame and is ready to go on.</summary>
         internal bool IsReady(EngineHost.Phase phase)
         {
-            if (m_Done)
+            if (m_Done || (m_Wait != WaitKind.EndOfFrame && Time.frameCount == m_YieldFrame))
                 return false;
             switch (m_Wait)
             {
@@ -224,6 +225,7 @@ namespace UnityEngine
         bool SetWait(object current)
         {
             m_Wait = WaitKind.Frame;
+            m_YieldFrame = Time.frameCount;
             switch (current)
             {
                 case WaitForSeconds w:
