@@ -89,6 +89,28 @@ namespace UnityEngine
             return dot > 0.999999f ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
         }
 
+        /// <summary>Turns from towards to by at most maxDegreesDelta degrees, the short way.</summary>
+        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+        {
+            float angle = Angle(from, to);
+            if (angle == 0f)
+            {
+                return to;
+            }
+            float t = Math.Min(1f, maxDegreesDelta / angle);
+            float dot = Dot(from, to);
+            if (dot < 0f)
+            {
+                to = new Quaternion(-to.x, -to.y, -to.z, -to.w);
+                dot = -dot;
+            }
+            double theta = Math.Acos(Math.Min(dot, 1f));
+            double sin = Math.Sin(theta);
+            float wa = sin < 1e-6 ? 1f - t : (float)(Math.Sin((1f - t) * theta) / sin);
+            float wb = sin < 1e-6 ? t : (float)(Math.Sin(t * theta) / sin);
+            return new Quaternion(wa * from.x + wb * to.x, wa * from.y + wb * to.y, wa * from.z + wb * to.z, wa * from.w + wb * to.w).normalized;
+        }
+
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
         {
             return new Quaternion(
