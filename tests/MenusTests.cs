@@ -1,0 +1,271 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The menus as the UI scene holds them (one object per menu, its references filled with
+/// placeholders named after the fields), opened through MenuManager; buttons run their handlers.
+/// </summary>
+public class MenusTests : GameTest
+{
+    public MenusTests()
+    {
+        Player.SetPlayerData(null);
+    }
+
+    internal static MenuManager Menus
+    {
+        get { return MenuManager.Instance; }
+    }
+
+    /// <summary>Without an animation a menu opens and closes at once.</summary>
+    internal static T Build<T>(Action<T> configure = null) where T : Component
+    {
+        return EngineHost.Build<T>(typeof(T).Name, configure, "m_Animation");
+    }
+
+    internal static GameObject Part(Component c, string field)
+    {
+        return c.transform.Find(field).gameObject;
+    }
+
+    internal static T Child<T>(Component parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    internal static string Text(Component c, string field)
+    {
+        return Part(c, field).GetComponent<Text>().text;
+    }
+
+    /// <summary>The designer's value of a serialized field.</summary>
+    internal static void Set(object o, string field, object value)
+    {
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+    }
+
+    internal static T Get<T>(object o, string field)
+    {
+        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+    }
+
+    internal static bool Loaded(string scene)
+    {
+        return EngineHost.RunUntil(() => SceneManager.GetSceneByName(scene).isLoaded, 600);
+    }
+
+    static void Won(int level, int stars)
+    {
+        Player.CurrentUser.MarkLevelComplete(level, new LevelResults { m_Stars = stars, m_Bonus = stars > 3 });
+    }
+
+    /// <summary>The level select with its scene tile template: four star images.</summary>
+    static MenuLevelSelect LevelSelect()
+    {
+        LevelSelectMenuItem tile = EngineHost.Build<LevelSelectMenuItem>("Tile", t => Set(t, "m_Stars",
+            Enumerable.Range(0, 4).Select(i => Child<Image>(t, "Star" + i)).ToArray()));
+        return Build<MenuLevelSelect>(m => Set(m, "m_ItemPrefab", tile));
+    }
+
+    static LevelSelectMenuItem[] Tiles(MenuLevelSelect menu)
+    {
+        return Part(menu, "m_ScrollContainer").GetComponentsInChildren<LevelSelectMenuItem>();
+    }
+
+    static string Key(Component tile, string colorer)
+    {
+        return Get<string>(Get<SpriteColorer>(tile, colorer), "m_ColorKey");
+    }
+
+    [Fact]
+    public void Job55_LanguageButtonsShowTheSettingAndAChoiceIsStoredThenTheBootReloads()
+    {
+        MenuLanguages menu = Build<MenuLanguages>();
+        LanguageMenuButton[] buttons = new[] { "En", "Fr" }.Select(l => EngineHost.Build<LanguageMenuButton>(l, b => Set(b, "m_Language", l))).ToArray();
+        foreach (LanguageMenuButton button in buttons)
+        {
+            button.transform.SetParent(menu.transform, false);
+        }
+        Menus.OpenMenu<MenuLanguages, LanguagesMenuData>(new LanguagesMenuData());
+        EngineHost.Step();
+        Assert.Equal("ButtonYellow", Key(buttons[0], "m_Colorer"));
+        Assert.Equal("HeaderBlue", Key(buttons[1], "m_Colorer"));
+
+        buttons[1].ClickButton();
+        Assert.Equal("Fr", Player.CurrentUser.Settings.m_Language);
+        Assert.True(Loaded("Scenes/velcroScene"));
+    }
+
+    [Fact]
+    public void Job56_LevelSelectShowsStarsLocksAndTheOneTimeUnlockAndAnOpenTileStartsItsLevel()
+    {
+        Won(1, 3);
+        Won(2, 2);
+        MenuLevelSelect menu = LevelSelect();
+        Menus.OpenMenu<MenuLevelSelect, LevelSelectData>(new LevelSelectData { m_WorldID = 2 });
+        // The diner needs 6 stars: its header and tiles are locked and a click does nothing.
+        Assert.Equal("Collect 6 stars to unlock", Text(menu, "m_LockedText"));
+        Assert.False(Part(menu, "m_StarContainer").activeSelf);
+        LevelSelectMenuItem[] tiles = Tiles(menu);
+        Assert.Equal(new[] { "4", "5", "6" }, tiles.Select(t => Text(t, "m_Lable")));
+        Assert.All(tiles, t => Assert.True(Part(t, "m_LockObject").activeSelf));
+        Assert.Equal(ColorManager.GetColor("LockedGrey"), Get<Image[]>(tiles[0], "m_Stars")[0].color);
+        Globe globe = UnityEngine.Object.FindObjectsOfType<Globe>().Single(g => g.transform.parent == null);
+        Assert.Equal(Quaternion.Euler(0f, 120f, 0f), globe.transform.localRotation);
+        tiles[0].LevelSelected();
+        Assert.Equal(GameMenu.MenuStateEnum.Open, menu.MenuState);
+
+        Won(4, 4);
+        menu.PreviousWorld();
+        Assert.Equal("WORLD_CAFE", Text(menu, "m_LocationName"));
+        menu.NextWorld();
+        Assert.True(Part(menu, "m_StarContainer").activeSelf);
+        Assert.Equal("04/12", Text(menu, "m_StarCount"));
+        Assert.Equal("4StarGold", Key(tiles[0], "m_BorderColorer"));
+        Assert.Equal(4, Get<Image[]>(tiles[0], "m_Stars").Count(s => s.color == ColorManager.GetColor("StarActive")));
+        // Level 5 needs a star on level 4: it unlocks once, with its effect.
+        Assert.False(Part(tiles[1], "m_LockObject").activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("Level_5_Unlocked"));
+        ParticleSystem fx = Get<ParticleSystem>(tiles[1], "m_UnlockFX");
+        Assert.True(fx.isPlaying);
+        fx.Simulate(1f);
+        menu.PreviousWorld();
+        menu.NextWorld();
+        Assert.False(fx.isPlaying);
+        // The globe turns back to the diner over the next frames.
+        Assert.Equal(3, Get<Animator>(globe, "m_Animator").TriggerCounts["EnterDiner"]);
+        EngineHost.RunFor(1f);
+        Assert.Equal(Quaternion.Euler(0f, 120f, 0f), globe.transform.localRotation);
+
+        tiles[1].LevelSelected();
+        Assert.False(menu.gameObject.activeSelf);
+        Assert.True(Loaded("Level_5"));
+    }
+
+    [Fact]
+    public void Job57_WorldListShowsEachWorldAndOpensItsLevelSelect()
+    {
+        Won(1, 3);
+        MenuWorldSelect worlds = Build<MenuWorldSelect>();
+        MenuLevelSelect levels = LevelSelect();
+        Menus.OpenMenu<MenuWorldSelect, WorldSelectData>(new WorldSelectData());
+        WorldSelectMenuItem[] items = Part(worlds, "m_ScrollRect").GetComponentsInChildren<WorldSelectMenuItem>();
+        Assert.Equal(new[] { "WORLD_CAFE", "WORLD_DINER" }, items.Select(i => Text(i, "m_Name")));
+        Assert.Equal(new[] { false, true }, items.Select(i => Part(i, "m_LockObject").activeSelf));
+
+        items[1].WorldSelected();
+        Assert.Equal(GameMenu.MenuStateEnum.Open, levels.MenuState);
+        Assert.Equal("WORLD_DINER", Text(levels, "m_LocationName"));
+        levels.ButtonBack();
+        Assert.Equal(GameMenu.MenuStateEnum.Open, worlds.MenuState);
+        Assert.Equal(2, Part(worlds, "m_ScrollRect").GetComponentsInChildren<WorldSelectMenuItem>().Length);
+    }
+
+    [Fact]
+    public void Job58_WorldUnlockedPopupShowsTheWorldAndPlaysItsFirstLevel()
+    {
+        MenuWorldUnlock popup = Build<MenuWorldUnlock>();
+        Menus.OpenMenu<MenuWorldUnlock, WorldUnlockData>(new WorldUnlockData { m_World = WorldDataDB.Get("World_Diner") });
+        Assert.Equal("World_DinerUnlocked", Text(popup, "m_Title"));
+        Assert.NotNull(Part(popup, "m_Image").GetComponent<Image>().sprite);
+
+        popup.ClickPlay();
+        Assert.True(Loaded("Level_4"));
+    }
+
+    [Fact]
+    public void Job59_TitleShowsTheLastLevelOpensTheAskedMenuAndItsButtonsRoute()
+    {
+        new GameObject("UICamera").AddComponent<Camera>();
+        MenuMain title = Build<MenuMain>();
+        MenuWorldSelect worlds = Build<MenuWorldSelect>();
+        MenuSettings settings = Build<MenuSettings>();
+        MenuNotConnected offline = Build<MenuNotConnected>();
+        Player.CurrentUser.m_LastLevel = 2;
+        Singleton<GameStateManager>.Instance.m_OpenMenu = "world";
+
+        Menus.OpenMenu<MenuMain, MenuMainData>(new MenuMainData());
+        Assert.Equal("Level 2", Text(title, "m_LevelText"));
+        Assert.True(Part(title, "m_NoAdsButton").activeSelf);
+        EngineHost.Step();
+        Assert.Equal(GameMenu.MenuStateEnum.Open, worlds.MenuState);
+        Assert.Null(Singleton<GameStateManager>.Instance.m_OpenMenu);
+        worlds.CloseMenu();
+
+        title.ButtonSettings();
+        Assert.Equal(GameMenu.MenuStateEnum.Open, settings.MenuState);
+        settings.CloseMenu();
+        title.ButtonDailyLogin();
+        Assert.Equal(GameMenu.MenuStateEnum.Open, offline.MenuState);
+        offline.CloseMenu();
+
+        title.ButtonPlay();
+        Assert.False(title.gameObject.activeSelf);
+        Assert.True(Loaded("Level_2"));
+    }
+
+    [Fact]
+    public void Job60_RewardedCashOnTheTitleGivesTheRewardWithinTheDailyLimit()
+    {
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        new GameObject("UICamera").AddComponent<Camera>();
+        AdManager.Instance.InitRewardedVideo();
+        for (int i = 0; i < 4; i++)
+        {
+            Player.UserWallet.ClaimDailyAction("RewardedVideo");
+        }
+        MenuMain title = Build<MenuMain>();
+        Menus.OpenMenu<MenuMain, MenuMainData>(new MenuMainData());
+        Assert.Equal("1/5", Text(title, "m_AdCount"));
+        EngineHost.Step();
+        Assert.True(Part(title, "m_Button").GetComponent<Button>().enabled);
+
+        title.ButtonCashAd();
+        EngineHost.Step();
+        Assert.Equal(50, Player.UserWallet.GetCashAmount());
+        Assert.Equal("0/5", Text(title, "m_AdCount"));
+        Assert.False(Part(title, "m_Button").GetComponent<Button>().enabled);
+        Assert.Equal(1, AdManager.Instance.RewardedVideosShown);
+    }
+
+    [Fact]
+    public void Job61_TitleTimeChestIsClaimedOnceItIsReady()
+    {
+        DateTime now = new DateTime(2024, 3, 1, 12, 0, 0);
+        ServerClock(now);
+        Player.UserWallet.AddChest(ChestDataDB.Get("TimeChest"));
+        new GameObject("UICamera").AddComponent<Camera>();
+        MenuMain title = Build<MenuMain>();
+        MenuChestOpen opened = Build<MenuChestOpen>();
+        Menus.OpenMenu<MenuMain, MenuMainData>(new MenuMainData());
+        Assert.Equal(Player.UserWallet.GetChestsOfType(ChestType.Time)[0].CurrentValueString(), Text(title, "m_ChestProgress"));
+        title.ButtonChest();
+        Assert.Single(Player.UserWallet.GetChestsOfType(ChestType.Time));
+
+        ServerClock(now.AddHours(4));
+        title.ButtonChest();
+        Assert.Empty(Player.UserWallet.GetChestsOfType(ChestType.Time));
+        Assert.False(Part(title, "m_ChestObj").activeSelf);
+        Assert.Equal(GameMenu.MenuStateEnum.Open, opened.MenuState);
+    }
+
+    /// <summary>The game server tells the time when the app gains focus.</summary>
+    internal static void ServerClock(DateTime now)
+    {
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        UnityWebRequest.Handlers["coffee-server-1.example"] = r => (200, "{\"cmd\":\"clock.get_utc_time\",\"payload\":{\"success\":true,\"time\":\"" + now.ToString("yyyy-MM-dd HH:mm:ss") + "\"}}");
+        DailyResetManager manager = Singleton<DailyResetManager>.Instance;
+        EngineHost.Focus(true);
+        EngineHost.RunFor(0.2f);
+        Player.CurrentUser.m_timeZoneOffest = 0;
+    }
+}
