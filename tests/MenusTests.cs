@@ -19,6 +19,12 @@ public class MenusTests : GameTest
         Player.SetPlayerData(null);
     }
 
+    public override void Dispose()
+    {
+        foreach (string l in Application.Log.Where(l => !l.StartsWith("Log:"))) System.IO.File.AppendAllText("/tmp/menus_log.txt", "##" + l + "\n");
+        base.Dispose();
+    }
+
     internal static MenuManager Menus
     {
         get { return MenuManager.Instance; }
@@ -256,6 +262,152 @@ public class MenusTests : GameTest
         Assert.Empty(Player.UserWallet.GetChestsOfType(ChestType.Time));
         Assert.False(Part(title, "m_ChestObj").activeSelf);
         Assert.Equal(GameMenu.MenuStateEnum.Open, opened.MenuState);
+    }
+
+    static MenuLevelEnd LevelEnd()
+    {
+        return Build<MenuLevelEnd>(m => Set(m, "m_Stars", Enumerable.Range(0, 4).Select(i =>
+            new MenuLevelEnd.StarObjects { m_Objects = new[] { Child<RectTransform>(m, "Star" + i).gameObject } }).ToArray()));
+    }
+
+    [Fact]
+    public void Job68_LevelEndShowsTheResultAdvancesTheLastLevelAndNextPlaysIt()
+    {
+        Singleton<GameStateManager>.Instance.LoadLevel(2);
+        Assert.True(Loaded("Level_2"));
+        Won(2, 2);
+        MenuLevelEnd end = LevelEnd();
+        Menus.OpenMenu<MenuLevelEnd, LevelEndMenuData>(new LevelEndMenuData { m_Victory = true, m_Level = 2, m_Stars = 2, m_FirstTime = true });
+        Assert.Equal("Level 2", Text(end, "m_LevelText"));
+        Assert.Equal("Level_2_Name", Text(end, "m_LevelNameText"));
+        Assert.Equal("LevelEnd_2", Text(end, "m_ResultText"));
+        Assert.Equal(new[] { true, true, false, false }, Get<MenuLevelEnd.StarObjects[]>(end, "m_Stars").Select(s => s.m_Objects[0].activeSelf));
+        Assert.True(MasterAudio.IsSoundGroupPlaying("ui_win_cheer1"));
+        Assert.Equal(3, Player.CurrentUser.m_LastLevel);
+
+        end.ButtonNextLevel();
+        Assert.True(Loaded("Level_3"));
+    }
+
+    [Fact]
+    public void Job69_StarChestTrackCountsTheLevelsStarsAndTheFullChestIsClaimed()
+    {
+        Player.UserWallet.AddChest(Player.UserWallet.GetNextChestData());
+        Player.UserWallet.GetChestsOfType(ChestType.Star)[0].DeductPoints(8);
+        MenuLevelEnd end = LevelEnd();
+        MenuChestOpen opened = Build<MenuChestOpen>();
+        Menus.OpenMenu<MenuLevelEnd, LevelEndMenuData>(new LevelEndMenuData { m_Victory = true, m_Level = 2, m_Stars = 3, m_FirstTime = true });
+        Assert.Equal("8/10", Text(end, "m_StarCount"));
+
+        EngineHost.RunFor(3f);
+        Assert.Equal("10/10", Text(end, "m_StarCount"));
+        Assert.Equal(1f, Part(end, "m_CrateProgressFill").GetComponent<Image>().fillAmount, 2);
+        Assert.True(Part(end, "m_ChestOpenObj").activeSelf);
+        end.ButtonClaimChest();
+        Assert.Empty(Player.UserWallet.GetChestsOfType(ChestType.Star));
+        Assert.Equal(GameMenu.MenuStateEnum.Open, opened.MenuState);
+        Assert.True(Part(end, "m_ChestClaimedText").activeSelf);
+    }
+
+    [Fact]
+    public void Job70_AFirstClearOfARateLevelAtTheDailyLevelOpensRateUsAndDailyLogin()
+    {
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Won(3, 2);
+        Build<MenuLevelEnd>();
+        MenuRateUs rate = Build<MenuRateUs>();
+        MenuDailyLogin daily = Build<MenuDailyLogin>();
+        Menus.OpenMenu<MenuLevelEnd, LevelEndMenuData>(new LevelEndMenuData { m_Level = 3, m_FirstTime = true });
+        Assert.False(rate.gameObject.activeSelf);
+
+        EngineHost.Step();
+        Assert.True(rate.gameObject.activeSelf);
+        Assert.Equal(GameMenu.MenuStateEnum.Open, daily.MenuState);
+    }
+
+    [Fact]
+    public void Job71_OkPopupShowsItsTextsPausesAndItsButtonRunsTheAction()
+    {
+        MenuOkayPopup popup = Build<MenuOkayPopup>();
+        bool ran = false;
+        Menus.OpenMenu<MenuOkayPopup, OkayPopupData>(new OkayPopupData { m_Header = "Hints", m_Desc = "Hints_Desc", m_Image = "Ico_Hint", m_CloseAction = () => ran = true });
+        Assert.Equal("Hints", Text(popup, "m_Header"));
+        Assert.Equal("Shows the line that solves the level.", Text(popup, "m_Desc"));
+        Assert.True(Part(popup, "m_Icon").activeSelf);
+        Assert.True(Part(popup, "m_Button").activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+
+        popup.ButtonClicked();
+        Assert.True(ran);
+        Assert.False(popup.gameObject.activeSelf);
+        Assert.Equal(LevelManager.s_MaxTimeScale, Time.timeScale);
+    }
+
+    [Fact]
+    public void Job72_RateUsMarksThePlayerRatedAndOpensTheStorePage()
+    {
+        MenuRateUs rate = Build<MenuRateUs>();
+        Menus.OpenMenu<MenuRateUs, NullMenuData>(new NullMenuData());
+        rate.ButtonRate();
+        Assert.True(Player.UserWallet.HasKey(MenuRateUs.RATEKEY));
+        Assert.Equal("market://details?id=" + Application.identifier, Application.OpenedUrls.Single());
+        Assert.False(rate.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Job73_ForcedUpdateSendsThePlayerToTheStoreOnClickAndOnClose()
+    {
+        MenuForceUpdate update = Build<MenuForceUpdate>();
+        Menus.OpenMenu<MenuForceUpdate, NullMenuData>(new NullMenuData());
+        update.Click();
+        Menus.CloseMenu(typeof(MenuForceUpdate));
+        Assert.Equal(2, Application.OpenedUrls.Count(u => u.StartsWith("https://play.google.com/store/apps/details?id=")));
+        Assert.False(update.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Job74_AccountConflictShowsTheCloudLevelAndRunsTheChosenSide()
+    {
+        MenuAccountConflict conflict = Build<MenuAccountConflict>();
+        string cloud = null;
+        bool local = false;
+        AccountConflictData data = new AccountConflictData { m_Id = "u42", m_Level = 12, m_TakeCloudAction = id => cloud = id, m_TakeLocalAction = () => local = true };
+        Menus.OpenMenu<MenuAccountConflict, AccountConflictData>(data);
+        Assert.Equal("Level 12", Text(conflict, "m_CloudID"));
+        EngineHost.Step();
+        Input.PressKey(KeyCode.Escape);
+        EngineHost.Step();
+        Assert.Equal(GameMenu.MenuStateEnum.Open, conflict.MenuState);
+
+        conflict.CloudClicked();
+        Assert.Equal("u42", cloud);
+        Assert.False(local);
+        Assert.False(conflict.gameObject.activeSelf);
+        Menus.OpenMenu<MenuAccountConflict, AccountConflictData>(data);
+        conflict.LocalClicked();
+        Assert.True(local);
+    }
+
+    [Fact]
+    public void Job76_TestPanelTogglesAndOpensLevelEndLevelSelectAndTitle()
+    {
+        new GameObject("UICamera").AddComponent<Camera>();
+        MenuTest panel = EngineHost.Build<MenuTest>();
+        MenuLevelEnd end = LevelEnd();
+        MenuLevelSelect levels = LevelSelect();
+        MenuMain title = Build<MenuMain>();
+        panel.ChangeBottomVisiblilty();
+        Assert.Equal("-", Text(panel, "m_ButtonText"));
+        panel.ChangeBottomVisiblilty();
+        Assert.Equal("X", Text(panel, "m_ButtonText"));
+
+        panel.OpenLevelEnd(false);
+        Assert.Equal("Level 50", Text(end, "m_LevelText"));
+        Assert.False(Part(end, "m_StarContainer").activeSelf);
+        panel.OpenLevelSelect();
+        Assert.Equal("WORLD_CAFE", Text(levels, "m_LocationName"));
+        panel.OpenTitle();
+        Assert.Equal(GameMenu.MenuStateEnum.Open, title.MenuState);
     }
 
     /// <summary>The game server tells the time when the app gains focus.</summary>

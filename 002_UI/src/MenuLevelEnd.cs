@@ -72,7 +72,7 @@ public class MenuLevelEnd : FullscreenMenu<LevelEndMenuData>, IMenuAdController,
         m_LevelText.text = LocUtil.Localize("Sheet1/Pause_Level", menuData.m_Level.ToString());
 
         LevelData levelData = LevelDataDB.ByLevelIndex(menuData.m_Level);
-        var difficultyData = DifficultyDataDB.Get(levelData.Difficulty);
+        var difficultyData = levelData != null ? DifficultyDataDB.Get(levelData.Difficulty) : null;
 
         if (levelData != null)
         {
@@ -264,7 +264,7 @@ public class MenuLevelEnd : FullscreenMenu<LevelEndMenuData>, IMenuAdController,
         // Coffee unless the first milk requirement is positive. Then it is Both, or Milk when
         // there is no positive first coffee requirement.
         var reqType = RequirementType.Coffee;
-        if (levelData.MilkReqs.Count > 0 &&
+        if (levelData != null && levelData.MilkReqs.Count > 0 &&
             levelData.MilkReqs[0] > 0)
         {
             reqType = RequirementType.Both;
