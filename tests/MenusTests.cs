@@ -19,12 +19,6 @@ public class MenusTests : GameTest
         Player.SetPlayerData(null);
     }
 
-    public override void Dispose()
-    {
-        foreach (string l in Application.Log.Where(l => !l.StartsWith("Log:"))) System.IO.File.AppendAllText("/tmp/menus_log.txt", "##" + l + "\n");
-        base.Dispose();
-    }
-
     internal static MenuManager Menus
     {
         get { return MenuManager.Instance; }
@@ -408,6 +402,34 @@ public class MenusTests : GameTest
         Assert.Equal("WORLD_CAFE", Text(levels, "m_LocationName"));
         panel.OpenTitle();
         Assert.Equal(GameMenu.MenuStateEnum.Open, title.MenuState);
+    }
+
+    [Fact]
+    public void ATileWhosePrerequisiteLevelHasNoStarsStaysShutInAnOpenWorld()
+    {
+        Won(1, 3);
+        Won(2, 3);
+        MenuLevelSelect menu = LevelSelect();
+        Menus.OpenMenu<MenuLevelSelect, LevelSelectData>(new LevelSelectData { m_WorldID = 2 });
+        LevelSelectMenuItem[] tiles = Tiles(menu);
+        Assert.False(Part(tiles[0], "m_LockObject").activeSelf);
+        Assert.True(Part(tiles[1], "m_LockObject").activeSelf);
+        Assert.Equal(0, PlayerPrefs.GetInt("Level_5_Unlocked"));
+        tiles[1].LevelSelected();
+        Assert.Equal(GameMenu.MenuStateEnum.Open, menu.MenuState);
+    }
+
+    [Fact]
+    public void AfterTheLastLevelTheNextOneIsTheLowestStarredLevelBeforeIt()
+    {
+        Won(1, 3);
+        Won(2, 1);
+        Won(3, 2);
+        Singleton<GameStateManager>.Instance.LoadLevel(6);
+        Assert.True(Loaded("Level_6"));
+        LevelEnd();
+        Menus.OpenMenu<MenuLevelEnd, LevelEndMenuData>(new LevelEndMenuData { m_Victory = true, m_Level = 6, m_Stars = 1 });
+        Assert.Equal(2, Player.CurrentUser.m_LastLevel);
     }
 
     /// <summary>The game server tells the time when the app gains focus.</summary>

@@ -690,7 +690,7 @@ public class MenuHud : FullscreenMenu<MenuHudData>, IMenuAdController, IMenuUpda
         m_FluidActiveHighlight.SetActive(false);
 
         m_InkPowerupBlooper.enabled = true;
-        m_InkActive = false;
+        m_InkActive = true;
         m_InkPowerupBlooper.m_InheritInteractableFrom.enabled = true;
         m_InkPowerupBG.ChangeColor("PowerUps");
         m_InkPowerupOutline.ChangeColor("White");
