@@ -345,6 +345,7 @@ public class LevelManager : MonoBehaviour
         {
             delay.setBody();
         }
+        foreach (Clamp clamp in FindObjectsOfType<Clamp>()) { clamp.LevelStart(); }
 
         foreach (LevelStateAnimation lsa in m_AnimObjects)
         {
@@ -374,6 +375,8 @@ public class LevelManager : MonoBehaviour
 
         foreach (LevelObject levelObject in levelObjects)
         {
+            levelObject.CacheTransform();
+
             if (levelObject is FluidSource)
             {
                 FluidSource fluidSource = (FluidSource)levelObject;
