@@ -422,13 +422,16 @@ public class MenusTests : GameTest
     [Fact]
     public void AfterTheLastLevelTheNextOneIsTheLowestStarredLevelBeforeIt()
     {
-        Won(1, 3);
-        Won(2, 1);
-        Won(3, 2);
-        Singleton<GameStateManager>.Instance.LoadLevel(6);
-        Assert.True(Loaded("Level_6"));
+        int[] stars = { 3, 1, 2, 3, 3 };
+        for (int i = 0; i < stars.Length; i++)
+        {
+            Won(i + 1, stars[i]);
+        }
+        LevelData last = LevelDataDB.GetValues().Last();
+        Singleton<GameStateManager>.Instance.LoadLevel(last.LevelIndex);
+        Assert.True(Loaded(last.SceneName));
         LevelEnd();
-        Menus.OpenMenu<MenuLevelEnd, LevelEndMenuData>(new LevelEndMenuData { m_Victory = true, m_Level = 6, m_Stars = 1 });
+        Menus.OpenMenu<MenuLevelEnd, LevelEndMenuData>(new LevelEndMenuData { m_Victory = true, m_Level = last.LevelIndex, m_Stars = 1 });
         Assert.Equal(2, Player.CurrentUser.m_LastLevel);
     }
 
