@@ -93,6 +93,13 @@ public class DataTests : GameTest
     }
 
     [Fact]
+    public void ColourPaletteGivesTheDataColourAndMagentaForAnUnknownId()
+    {
+        Assert.Equal(new Color(1f, 0.85f, 0.1f, 1f), ColorManager.GetColor("StarActive"));
+        Assert.Equal(Color.magenta, ColorManager.GetColor("Nope"));
+    }
+
+    [Fact]
     public void TunableValuesPreferTheirAssetAndRefListKeepsIndices()
     {
         SOFloat tunable = new SOFloat(3f);

@@ -15,12 +15,20 @@ using Xunit;
 public class GameplayTests : GameTest
 {
     LevelManager m_Level;
-    LineDrawer m_Drawer;
-    MenuHud m_Hud;
+    internal LineDrawer m_Drawer;
+    internal MenuHud m_Hud;
     MenuLevelEnd m_End;
     MenuPropIntro m_Intro;
     FluidSource[] m_Sources;
     Mug[] m_Mugs;
+
+    /// <summary>A level started as the game starts it, for the tests of the menus that act on it.</summary>
+    internal static GameplayTests Started(int level)
+    {
+        GameplayTests test = new GameplayTests();
+        test.BuildLevel(level);
+        return test;
+    }
 
     void BuildLevel(int level, int coffeeSources = 1, int milkSources = 0, int mugs = 1, System.Action scene = null)
     {
@@ -38,10 +46,13 @@ public class GameplayTests : GameTest
         surface.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 0.1f);
         m_Hud = EngineHost.Build<MenuHud>("Hud", h =>
         {
-            // The star panels are images.
-            GameObject panel = new GameObject("SugarPanel", typeof(RectTransform), typeof(Image));
-            panel.transform.SetParent(h.transform, false);
-            ((Image)Get(h, "m_SugarStar")).transform.SetParent(panel.transform, false);
+            // The star panels are images; the fail timer and the sugar star sit on their panels.
+            foreach (string field in new[] { "m_FailTimer", "m_SugarStar" })
+            {
+                GameObject panel = new GameObject(field + "Panel", typeof(RectTransform), typeof(Image));
+                panel.transform.SetParent(h.transform, false);
+                ((Component)Get(h, field)).transform.SetParent(panel.transform, false);
+            }
             ((RectTransform)Get(h, "m_Star2Parent")).gameObject.AddComponent<Image>();
             ((RectTransform)Get(h, "m_Star3Parent")).gameObject.AddComponent<Image>();
         }, "m_Animation");
@@ -108,7 +119,7 @@ public class GameplayTests : GameTest
     }
 
     /// <summary>The player presses at the first point, drags through the others and lets go.</summary>
-    static void Stroke(params Vector2[] points)
+    internal static void Stroke(params Vector2[] points)
     {
         Input.mousePosition = Screen(points[0]);
         Input.PressMouseButton(0);
@@ -134,7 +145,7 @@ public class GameplayTests : GameTest
             PhysicsHost.Trigger(mug.GetComponent<BoxCollider2D>(), drop.GetComponent<CircleCollider2D>());
     }
 
-    static GameObject[] Lines()
+    internal static GameObject[] Lines()
     {
         return Object.FindObjectsOfType<LineRenderer>().Where(l => l.GetComponent<Rigidbody2D>() != null).Select(l => l.gameObject).ToArray();
     }
@@ -223,16 +234,25 @@ public class GameplayTests : GameTest
     [Fact]
     public void WinAndLose_FilledCupsOpenTheLevelEndAndEmptySourcesReplayTheLevel()
     {
-        BuildLevel(1);
+        BonusItem cube = null;
+        BuildLevel(1, scene: () => cube = EngineHost.Build<BonusItem>("SugarCube", b => b.gameObject.AddComponent<BoxCollider2D>(), "m_Trans"));
         Stroke(new Vector2(-3f, 0f), new Vector2(-1f, 0f));
+        PhysicsHost.Trigger(m_Mugs[0].GetComponent<BoxCollider2D>(), cube.GetComponent<BoxCollider2D>());
         EngineHost.RunFor(0.5f);
         PourInto(m_Mugs[0], 10);
         EngineHost.RunFor(2.5f);
 
+        // The sugar cube in the cup adds the fourth star, which flies to the HUD (job 39).
         MenuLevelEnd end = m_End;
         Assert.Equal(GameMenu.MenuStateEnum.Open, end.MenuState);
-        Assert.Equal(m_Drawer.InkStars(), end.MenuData.m_Stars);
-        Assert.Equal(m_Drawer.InkStars(), Player.CurrentUser.GetStarsForLevel(1));
+        Assert.Equal(m_Drawer.InkStars() + 1, end.MenuData.m_Stars);
+        Assert.Equal(m_Drawer.InkStars() + 1, Player.CurrentUser.GetStarsForLevel(1));
+        Assert.Equal(ColorManager.GetColor("StarActive"), ((Image)Get(m_Hud, "m_SugarStar")).color);
+        // Replay restarts the level in place, the cube back in it (job 68).
+        end.ButtonReplayLevel();
+        EngineHost.Step();
+        Assert.Empty(Lines());
+        Assert.True(cube.gameObject.activeSelf);
 
         BuildLevel(2, 0, 1);
         Stroke(new Vector2(-3f, 0f), new Vector2(-1f, 0f));
@@ -267,6 +287,10 @@ public class GameplayTests : GameTest
         Assert.Equal(Vector3.zero, m_Drawer.transform.position);
         Assert.Empty(Lines());
         Assert.Equal(1f, m_Drawer.InkPct);
+
+        // GameStateManager.ReloadLevel restarts in place: no scene load follows (job 21).
+        EngineHost.RunFor(0.5f);
+        Assert.True(m_Level != null && m_Mugs[0] != null);
     }
 
     [Fact]

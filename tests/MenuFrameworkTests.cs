@@ -140,7 +140,7 @@ public class MenuFrameworkTests : GameTest
     }
 
     [Fact]
-    public void UIWidgets_ColourFillAndRealtimeEffectWhilePaused()
+    public void UIWidgets_ColourFillPressAndRealtimeEffectWhilePaused()
     {
         SpriteColorer colorer = EngineHost.Build<SpriteColorer>("Button");
         colorer.ChangeColor("ButtonYellow");
@@ -149,6 +149,13 @@ public class MenuFrameworkTests : GameTest
         IngredientCounter counter = EngineHost.Build<IngredientCounter>("Coffee");
         counter.UpdateBars(1.5f);
         Assert.Equal(1f, counter.GetComponentInChildren<Image>().fillAmount);
+
+        // The event system calls a held button on press.
+        OnButtonDown hold = EngineHost.Build<OnButtonDown>("Hold");
+        int pressed = 0;
+        MenusTests.Get<UnityEngine.Events.UnityEvent>(hold, "m_Event").AddListener(() => pressed++);
+        hold.OnPointerDown(null);
+        Assert.Equal(1, pressed);
 
         RealtimeFX fx = EngineHost.Build<RealtimeFX>("Burst");
         Time.timeScale = 0f;

@@ -10,8 +10,6 @@ using static MenusTests;
 public class MenusHudTests : GameTest
 {
     int m_Hints;
-    int m_Resets;
-    int m_Quits;
     System.Action m_Ink = () => { };
 
     public MenusHudTests()
@@ -35,19 +33,13 @@ public class MenusHudTests : GameTest
         });
     }
 
-    /// <summary>
-    /// Plays the level, then opens its HUD as LevelManager does. Without a LevelManager in the level
-    /// (the gameplay's part), a test that reloads the level opens the HUD without starting it.
-    /// </summary>
-    MenuHud PlayLevel(int level, bool start = true)
+    /// <summary>Plays the level, then opens its HUD as LevelManager does (the tests that restart it start a real level).</summary>
+    MenuHud PlayLevel(int level)
     {
-        if (start)
-        {
-            Singleton<GameStateManager>.Instance.LoadLevel(level);
-            Assert.True(Loaded("Level_" + level));
-        }
+        Singleton<GameStateManager>.Instance.LoadLevel(level);
+        Assert.True(Loaded("Level_" + level));
         MenuHud hud = Hud();
-        MenuHudData data = new MenuHudData(() => { }, () => m_Ink(), () => { }, () => m_Hints++, () => { }, () => m_Resets++, () => m_Quits++);
+        MenuHudData data = new MenuHudData(() => { }, () => m_Ink(), () => { }, () => m_Hints++, () => { }, () => { }, () => { });
         data.m_Level = level;
         data.m_LevelName = "Level_" + level + "_Name";
         data.m_ink2Star = 0.5f;
@@ -120,18 +112,21 @@ public class MenusHudTests : GameTest
     }
 
     [Fact]
-    public void Job64_HudRestartResetsAndReloadsHomeOpensPauseAndResetRestoresTheButtons()
+    public void Job64_HudRestartReloadsTheLevelInPlaceAndResetsTheButtonsAndHomeOpensPause()
     {
+        GameplayTests level = GameplayTests.Started(1);
+        MenuHud hud = level.m_Hud;
+        MenuPause pause = Build<MenuPause>();
         Player.UserWallet.AddKey("FluidPow");
         Player.UserWallet.AddItemToInventory(MenuHud.FLUIDPOWERUP, 1);
-        MenuHud hud = PlayLevel(2, false);
-        MenuPause pause = Build<MenuPause>();
-        hud.RestartLevel();
-        Assert.Equal(1, m_Resets);
-
+        GameplayTests.Stroke(new Vector2(-3f, 0f), new Vector2(-1f, 0f));
         hud.TriggerFluidPowerup();
         Assert.False(Part(hud, "m_FluidPowerupBlooper").GetComponent<UIButtonBloop>().enabled);
-        hud.Reset();
+
+        hud.RestartLevel();
+        EngineHost.Step();
+        Assert.Empty(GameplayTests.Lines());
+        Assert.Equal(1f, level.m_Drawer.InkPct);
         Assert.True(Part(hud, "m_FluidPowerupBlooper").GetComponent<UIButtonBloop>().enabled);
         Assert.Equal("PowerUps", Key(hud, "m_FluidPowerupBG"));
 
@@ -139,28 +134,31 @@ public class MenusHudTests : GameTest
         Input.PressKey(KeyCode.Escape);
         EngineHost.Step();
         Assert.Equal(GameMenu.MenuStateEnum.Open, pause.MenuState);
-        Assert.Equal("Level 2", Text(pause, "m_Level"));
+        Assert.Equal("Level 1", Text(pause, "m_Level"));
     }
 
     [Fact]
-    public void Job65_PauseFreezesTimeShowsBothBannersAndItsButtonsLeaveOrReset()
+    public void Job65_PauseFreezesTimeShowsBothBannersAndItsButtonsLeaveOrResetInPlace()
     {
-        MenuHud hud = PlayLevel(2, false);
+        GameplayTests level = GameplayTests.Started(1);
+        MenuHud hud = level.m_Hud;
         MenuPause pause = Build<MenuPause>();
+        GameplayTests.Stroke(new Vector2(-3f, 0f), new Vector2(-1f, 0f));
         hud.ReturnHome();
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Part(pause, "m_AdSpaceMiddle").activeSelf);
         Assert.True(AdManager.Instance.SquareBannerShown);
 
         pause.ButtonReset();
-        Assert.Equal(1, m_Resets);
+        EngineHost.Step();
+        Assert.Empty(GameplayTests.Lines());
+        Assert.Equal(1f, level.m_Drawer.InkPct);
         Assert.False(pause.gameObject.activeSelf);
         Assert.Equal(LevelManager.s_MaxTimeScale, Time.timeScale);
         Assert.False(AdManager.Instance.SquareBannerShown);
 
         hud.ReturnHome();
         pause.ButtonWorld();
-        Assert.Equal(1, m_Quits);
         Assert.Equal("world", Singleton<GameStateManager>.Instance.m_OpenMenu);
         Assert.True(Loaded("Scenes/MainMenu"));
     }
