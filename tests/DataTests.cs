@@ -84,11 +84,6 @@ public class DataTests : GameTest
         Assert.Equal("support@example.com", StringPropertyDB.GetString("SupportEmail"));
         Assert.Equal("", StringPropertyDB.GetString("Nope"));
         Assert.Contains("DE", ListPropertyDB.GetList("GDPRCountries"));
-    }
-
-    [Fact]
-    public void UnknownListIsNullNotACrash()
-    {
         Assert.Null(ListPropertyDB.GetList("Nope"));
     }
 

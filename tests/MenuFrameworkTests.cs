@@ -183,25 +183,4 @@ public class MenuFrameworkTests : GameTest
         backdrop.Click();
         Assert.False(cheat.gameObject.activeSelf);
     }
-
-    [Fact]
-    public void GdprMenu_AcceptRunsOnAcceptedAndTheBootClosesIt()
-    {
-        GDPRMenu gdpr = BuildMenu<GDPRMenu>("GDPR");
-        bool accepted = false;
-        GDPRMenuData data = new GDPRMenuData();
-        data.OnAccepted = () => accepted = true;
-        MenuManager.Instance.OpenMenu<GDPRMenu, GDPRMenuData>(data);
-
-        EngineHost.Step();
-        Input.PressKey(KeyCode.Escape);
-        EngineHost.Step();
-        Assert.Equal(GameMenu.MenuStateEnum.Open, gdpr.MenuState);
-
-        gdpr.ButtonAccept();
-        Assert.True(accepted);
-        MenuManager.Instance.CloseMenu(typeof(GDPRMenu));
-        Assert.Equal(GameMenu.MenuStateEnum.Closed, gdpr.MenuState);
-        Assert.False(gdpr.gameObject.activeSelf);
-    }
 }

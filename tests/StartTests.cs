@@ -183,17 +183,25 @@ public class StartTests : GameTest
     [Fact]
     public void MainMenuEntry_OpensMenuMainFromTheUISceneMenus()
     {
+        // Online with the daily-reward level played, the daily login is due.
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Player.CurrentUser.MarkLevelComplete((int)FloatPropertyDB.GetFloat("DailyRewardMinLevel"), new LevelResults { m_Stars = 1 });
         MenuMain main = null;
+        MenuDailyLogin daily = null;
         EngineHost.Build<MenuLoader>("MenuUI", loader =>
         {
             main = EngineHost.Build<MenuMain>("MenuMain", null, "m_Animation");
             main.transform.SetParent(loader.transform, false);
+            daily = EngineHost.Build<MenuDailyLogin>("MenuDailyLogin", null, "m_Animation");
+            daily.transform.SetParent(loader.transform, false);
         });
         EngineHost.Build<MainMenu>("MainMenu");
 
         EngineHost.Step();
         EngineHost.Step();
-        Assert.Equal(GameMenu.MenuStateEnum.Open, main.MenuState);
+        // The title opened, then the daily login popup over it.
+        Assert.Equal(GameMenu.MenuStateEnum.Background, main.MenuState);
+        Assert.Equal(GameMenu.MenuStateEnum.Open, daily.MenuState);
     }
 
     [Fact]
