@@ -113,6 +113,9 @@ public class AnalyticsTests : GameTest
         PurchaseManager.Instance.PurchaseItem(StoreDataDB.ByID("NoAds"), () => paid = true, true, "Store");
         Assert.True(EngineHost.RunUntil(() => paid));
         AnalyticsManager.Instance.SendCurrencyUpdatedEvent("Store", 0, 300, "Powerup_Hint", 3);
+        new StarChest(ChestDataDB.Get("StarChest")).DeductPoints(3);
+        Player.UserWallet.AddItemToInventory("Cup_Blue", 1);
+        CustomizationManager.Instance.TryEquip(CustomizationDataDb.Get("Cup_Blue"));
         EngineHost.Step();
 
         List<JObject> events = Events();
@@ -123,6 +126,8 @@ public class AnalyticsTests : GameTest
         Assert.Equal(" Powerup_Hint", (string)events.Single(e => (string)e["event_type"] == "Purchase_Success")["items_given"]);
         Assert.Equal(" NoAds", (string)events.Single(e => (string)e["event_type"] == "IAP_Purchase_Success_Analytics")["items_given"]);
         Assert.Contains("currency_updated", Types(events));
+        Assert.Equal(3, (int)events.Single(e => (string)e["event_type"] == "star_chest_progress")["stars_added"]);
+        Assert.Equal("Cup_Blue", (string)events.Single(e => (string)e["event_type"] == "customization_updated")["new_item"]);
         Assert.Equal(new[] { "progression(Complete, 2)", "business(USD, 299, Featured, NoAds, Store)", "resource(Sink, Cash, 300, , Powerup_Hint)" },
             GameAnalytics.Events.Select(e => e.ToString()));
 
