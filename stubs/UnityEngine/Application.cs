@@ -101,6 +101,10 @@ namespace UnityEngine
             lowMemory = null;
             Log.Clear();
             OpenedUrls.Clear();
+            // A data folder that the stand-in made for itself goes with the reset.
+            string own = Path.Combine(Path.GetTempPath(), "unity-standin");
+            if (s_PersistentDataPath != null && s_PersistentDataPath.StartsWith(own, StringComparison.Ordinal) && Directory.Exists(s_PersistentDataPath))
+                Directory.Delete(s_PersistentDataPath, true);
             s_PersistentDataPath = null;
             platform = RuntimePlatform.Android;
             internetReachability = NetworkReachability.NotReachable;
