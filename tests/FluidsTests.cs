@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Core;
 using DarkTonic.MasterAudio;
 using MoreMountains.NiceVibrations;
@@ -9,16 +8,6 @@ using Xunit;
 
 public class FluidsTests : GameTest
 {
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
-
-    static T Get<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-    }
-
     /// <summary>The liquid drop prefab as a scene holds the reference: a body, a collider, a sprite and, when asked, trail sprites.</summary>
     static GameObject DropPrefab(int trailSprites = 0)
     {

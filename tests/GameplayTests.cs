@@ -51,10 +51,10 @@ public class GameplayTests : GameTest
             {
                 GameObject panel = new GameObject(field + "Panel", typeof(RectTransform), typeof(Image));
                 panel.transform.SetParent(h.transform, false);
-                ((Component)Get(h, field)).transform.SetParent(panel.transform, false);
+                Get<Component>(h, field).transform.SetParent(panel.transform, false);
             }
-            ((RectTransform)Get(h, "m_Star2Parent")).gameObject.AddComponent<Image>();
-            ((RectTransform)Get(h, "m_Star3Parent")).gameObject.AddComponent<Image>();
+            Get<RectTransform>(h, "m_Star2Parent").gameObject.AddComponent<Image>();
+            Get<RectTransform>(h, "m_Star3Parent").gameObject.AddComponent<Image>();
         }, "m_Animation");
         m_End = EngineHost.Build<MenuLevelEnd>("LevelEnd", e => Set(e, "m_Stars", Enumerable.Range(0, 4).Select(i => new MenuLevelEnd.StarObjects()).ToArray()), "m_Animation");
         m_Intro = EngineHost.Build<MenuPropIntro>("PropIntro", null, "m_Animation");
@@ -66,7 +66,7 @@ public class GameplayTests : GameTest
             {
                 Set(s, "m_LiquidType", milk ? LiquidType.liquid_type.MILK : LiquidType.liquid_type.COFFEE);
                 Set(s, "m_Index", milk ? i - coffeeSources : i);
-                GameObject drop = ((LiquidBase)Get(s, "m_LiquidPrefab")).gameObject;
+                GameObject drop = Get<LiquidBase>(s, "m_LiquidPrefab").gameObject;
                 drop.AddComponent<SpriteRenderer>();
                 drop.AddComponent<Rigidbody2D>();
                 drop.AddComponent<CircleCollider2D>();
@@ -89,28 +89,6 @@ public class GameplayTests : GameTest
         m_Drawer = go.GetComponent<LineDrawer>();
         EngineHost.Step();
         EngineHost.Step();
-    }
-
-    static FieldInfo Field(System.Type t, string name)
-    {
-        for (; t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (f != null)
-                return f;
-        }
-        return null;
-    }
-
-    /// <summary>A designer value of a scene object, set as the inspector would.</summary>
-    static void Set(object target, string name, object value)
-    {
-        Field(target.GetType(), name).SetValue(target, value);
-    }
-
-    static object Get(object target, string name)
-    {
-        return Field(target.GetType(), name).GetValue(target);
     }
 
     static Vector3 Screen(Vector2 world)
@@ -162,9 +140,9 @@ public class GameplayTests : GameTest
         Assert.Equal(1f, m_Drawer.InkPct);
         Assert.Equal(10, m_Mugs[0].Requirements[LiquidType.liquid_type.COFFEE]);
         Assert.Equal(5, m_Mugs[1].Requirements[LiquidType.liquid_type.MILK]);
-        Assert.Equal("1", ((Text)Get(m_Sources[1], "m_TimerText")).text);
+        Assert.Equal("1", Get<Text>(m_Sources[1], "m_TimerText").text);
         Assert.Equal(GameMenu.MenuStateEnum.Open, m_Intro.MenuState);
-        Assert.NotNull(((SpriteRenderer)Get(m_Level, "m_BGRenderer")).sprite);
+        Assert.NotNull(Get<SpriteRenderer>(m_Level, "m_BGRenderer").sprite);
     }
 
     [Fact]
@@ -202,7 +180,7 @@ public class GameplayTests : GameTest
         Assert.All(line.GetComponentsInChildren<CapsuleCollider2D>(), c => Assert.Equal(17, c.gameObject.layer));
         Assert.InRange(m_Drawer.InkPct, 0.38f, 0.42f);
         Assert.Equal(2, m_Drawer.InkStars());
-        Assert.Equal(m_Drawer.InkPct, ((Image)Get(m_Hud, "m_InkBar")).fillAmount, 3);
+        Assert.Equal(m_Drawer.InkPct, Get<Image>(m_Hud, "m_InkBar").fillAmount, 3);
 
         Stroke(new Vector2(3f, 0f), new Vector2(3.05f, 0f));
         Assert.Single(Lines());
@@ -227,8 +205,8 @@ public class GameplayTests : GameTest
         Input.PressMouseButton(0);
         EngineHost.Step();
         Assert.Single(Lines());
-        Assert.True(((GameObject)Get(m_Hud, "m_ErrorContainer")).activeSelf);
-        Assert.True(((GameObject)Get(Object.FindObjectOfType<DrawingPen>(), "m_ErrorState")).activeSelf);
+        Assert.True(Get<GameObject>(m_Hud, "m_ErrorContainer").activeSelf);
+        Assert.True((Get<GameObject>(Object.FindObjectOfType<DrawingPen>(), "m_ErrorState")).activeSelf);
     }
 
     [Fact]
@@ -247,7 +225,7 @@ public class GameplayTests : GameTest
         Assert.Equal(GameMenu.MenuStateEnum.Open, end.MenuState);
         Assert.Equal(m_Drawer.InkStars() + 1, end.MenuData.m_Stars);
         Assert.Equal(m_Drawer.InkStars() + 1, Player.CurrentUser.GetStarsForLevel(1));
-        Assert.Equal(ColorManager.GetColor("StarActive"), ((Image)Get(m_Hud, "m_SugarStar")).color);
+        Assert.Equal(ColorManager.GetColor("StarActive"), Get<Image>(m_Hud, "m_SugarStar").color);
         // Replay restarts the level in place, the cube back in it (job 68).
         end.ButtonReplayLevel();
         EngineHost.Step();
@@ -256,7 +234,7 @@ public class GameplayTests : GameTest
 
         BuildLevel(2, 0, 1);
         Stroke(new Vector2(-3f, 0f), new Vector2(-1f, 0f));
-        GameObject failTimer = ((Text)Get(m_Hud, "m_FailTimer")).transform.parent.gameObject;
+        GameObject failTimer = Get<Text>(m_Hud, "m_FailTimer").transform.parent.gameObject;
         EngineHost.RunFor(2f);
         Assert.False(failTimer.activeSelf);
         Assert.True(EngineHost.RunUntil(() => failTimer.activeSelf, 300));
@@ -334,7 +312,7 @@ public class GameplayTests : GameTest
             area.transform.SetParent(hint.transform);
             area.AddComponent<BoxCollider2D>().size = new Vector2(10f, 10f);
         });
-        GameObject suggestion = (GameObject)Get(m_Hud, "m_HintSuggestion");
+        GameObject suggestion = Get<GameObject>(m_Hud, "m_HintSuggestion");
         Assert.False(hint.enabled);
         for (int i = 0; i < 3; i++)
         {

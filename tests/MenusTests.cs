@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -45,17 +44,6 @@ public class MenusTests : GameTest
     internal static string Text(Component c, string field)
     {
         return Part(c, field).GetComponent<Text>().text;
-    }
-
-    /// <summary>The designer's value of a serialized field.</summary>
-    internal static void Set(object o, string field, object value)
-    {
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-    }
-
-    internal static T Get<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
     }
 
     internal static bool Loaded(string scene)

@@ -8,20 +8,6 @@ using Xunit;
 /// <summary>Jobs 40-44, 46-48 and 51: the level props and the scenery around the puzzle.</summary>
 public class PropsTests : GameTest
 {
-    static void Set(object target, string field, object value)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new System.MissingFieldException(field);
-    }
-
     static T Child<T>(Component owner, string name) where T : Component
     {
         return owner.transform.Find(name).GetComponent<T>();

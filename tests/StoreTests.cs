@@ -58,25 +58,6 @@ public class StoreTests : GameTest
         return EngineHost.Build<T>(typeof(T).Name, configure, "m_Animation");
     }
 
-    /// <summary>A designer's value in a serialized field.</summary>
-    internal static void Set(object target, string name, object value)
-    {
-        Field(target.GetType(), name).SetValue(target, value);
-    }
-
-    internal static T Get<T>(object target, string name)
-    {
-        return (T)Field(target.GetType(), name).GetValue(target);
-    }
-
-    static FieldInfo Field(Type type, string name)
-    {
-        FieldInfo f = null;
-        for (; f == null && type != null; type = type.BaseType)
-            f = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        return f;
-    }
-
     /// <summary>
     /// The store with a tab per category, its tiles as the scene's prefabs: bundle tiles on the
     /// featured tab, customization tiles on the cup, face and pen tabs (plain tiles when dressed is false).
