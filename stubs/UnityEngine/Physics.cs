@@ -1,7 +1,6 @@
 // Stand-in for Unity's 3D physics (PhysX inside the engine, which is not on this machine): the game
 // only raycasts its drawing surface, so Physics.Raycast tests the box colliders that exist; a scene
 // (test or example) puts a BoxCollider where the surface is. Contacts are not simulated.
-using System;
 
 namespace UnityEngine
 {
@@ -83,22 +82,7 @@ namespace UnityEngine
 
         internal override float LocalRay(Vector3 o, Vector3 d)
         {
-            float tMin = float.NegativeInfinity;
-            float tMax = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                float min = m_Center[i] - m_Size[i] * 0.5f, max = m_Center[i] + m_Size[i] * 0.5f;
-                if (Math.Abs(d[i]) < 1e-9f)
-                {
-                    if (o[i] < min || o[i] > max)
-                        return float.PositiveInfinity;
-                    continue;
-                }
-                float t1 = (min - o[i]) / d[i], t2 = (max - o[i]) / d[i];
-                tMin = Math.Max(tMin, Math.Min(t1, t2));
-                tMax = Math.Min(tMax, Math.Max(t1, t2));
-            }
-            return tMin >= 0f && tMax >= tMin ? tMin : float.PositiveInfinity;
+            return Collider2D.RayBox(o, d, m_Center, m_Size * 0.5f, 3);
         }
     }
 

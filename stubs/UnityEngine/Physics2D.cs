@@ -214,11 +214,12 @@ namespace UnityEngine
             return t >= 0f ? t : float.PositiveInfinity;
         }
 
-        internal static float RayBox(Vector2 o, Vector2 d, Vector2 c, Vector2 half)
+        /// <summary>Where a ray enters a box (its first two axes, or all three), along the ray; infinity for a miss.</summary>
+        internal static float RayBox(Vector3 o, Vector3 d, Vector3 c, Vector3 half, int axes = 2)
         {
             float tMin = float.NegativeInfinity;
             float tMax = float.PositiveInfinity;
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < axes; i++)
             {
                 float min = c[i] - half[i], max = c[i] + half[i];
                 if (Math.Abs(d[i]) < 1e-9f)
