@@ -168,7 +168,7 @@ namespace UnityEngine
         }
 
         /// <summary>Sends an application message (OnApplicationPause, OnApplicationFocus) to every live behaviour.</summary>
-        public static void SendToAll(string message, params object[] args)
+        static void SendToAll(string message, params object[] args)
         {
             foreach (MonoBehaviour mb in Live())
             {
