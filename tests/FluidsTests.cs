@@ -204,9 +204,12 @@ public class FluidsTests : GameTest
     [Fact]
     public void MugWearsTheCustomisedFaceAndCupAndReactsToMovesFailureAndHits()
     {
+        Player.SetPlayerData(new PlayerSaveData());
+        Player.UserWallet.SetCustomizationItem(CustomizationManager.CustomizationType.CupFace, "Face_Cat");
         Mug mug = Cup();
         EngineHost.Step();
         Animator face = Get<Transform>(mug, "m_FaceAnchor").GetComponentInChildren<Animator>();
+        Assert.StartsWith("Face_Cat", face.name);
         Assert.Contains("sleepy", face.SetTriggers);
         Assert.Equal("Cup_Default", Get<List<MeshRenderer>>(mug, "m_CupRenderers")[0].material.name);
 

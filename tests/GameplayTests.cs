@@ -143,6 +143,8 @@ public class GameplayTests : GameTest
         Assert.Equal("1", Get<Text>(m_Sources[1], "m_TimerText").text);
         Assert.Equal(GameMenu.MenuStateEnum.Open, m_Intro.MenuState);
         Assert.NotNull(Get<SpriteRenderer>(m_Level, "m_BGRenderer").sprite);
+        Assert.StartsWith("Machine_Hard", Get<Transform>(m_Level, "m_MachineLocator").GetChild(0).name);
+        Assert.Equal("MAGNETIC BREW", Get<Text>(m_Hud, "m_LevelName").text);
     }
 
     [Fact]

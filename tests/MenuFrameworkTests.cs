@@ -142,9 +142,19 @@ public class MenuFrameworkTests : GameTest
     [Fact]
     public void UIWidgets_ColourFillPressAndRealtimeEffectWhilePaused()
     {
+        // A colorer left without a key starts with Unity's empty string.
         SpriteColorer colorer = EngineHost.Build<SpriteColorer>("Button");
+        EngineHost.Step();
+        Assert.DoesNotContain(Application.Log, line => line.StartsWith("Exception"));
         colorer.ChangeColor("ButtonYellow");
         Assert.Equal(ColorManager.GetColor("ButtonYellow"), colorer.GetComponentInChildren<Image>().color);
+
+        // The missing-liquid sign rocks between its rotation and m_MovementAmount degrees past it.
+        MissingLiquid missing = EngineHost.Build<MissingLiquid>("MissingCoffee");
+        EngineHost.RunFor(0.1f);
+        float z = missing.transform.eulerAngles.z;
+        Assert.InRange(z, 1f, 20f);
+        Assert.True(EngineHost.RunUntil(() => missing.transform.eulerAngles.z < z - 1f, 120));
 
         IngredientCounter counter = EngineHost.Build<IngredientCounter>("Coffee");
         counter.UpdateBars(1.5f);

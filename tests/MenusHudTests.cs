@@ -66,7 +66,7 @@ public class MenusHudTests : GameTest
         Player.UserWallet.AddItemToInventory(MenuHud.HINTPOWERUP, 3);
         MenuHud hud = PlayLevel(2);
         Assert.Equal("LVL 2", Text(hud, "m_Level"));
-        Assert.Equal("LEVEL_2_NAME", Text(hud, "m_LevelName"));
+        Assert.Equal("MILK RUN", Text(hud, "m_LevelName"));
         Assert.Equal("3", Text(hud, "m_HintPowerupCounter"));
         Assert.Equal("0", Text(hud, "m_InkPowerupCounter"));
         Assert.Equal(200f, Part(hud, "m_Star2Parent").GetComponent<RectTransform>().anchoredPosition.x);

@@ -90,6 +90,7 @@ public class MenusTests : GameTest
 
         buttons[1].ClickButton();
         Assert.Equal("Fr", Player.CurrentUser.Settings.m_Language);
+        Assert.Equal("Niveau 1", LocUtil.Localize("Pause_Level", "1"));
         Assert.True(Loaded("Scenes/velcroScene"));
     }
 
@@ -114,7 +115,7 @@ public class MenusTests : GameTest
 
         Won(4, 4);
         menu.PreviousWorld();
-        Assert.Equal("WORLD_CAFE", Text(menu, "m_LocationName"));
+        Assert.Equal("CAFE", Text(menu, "m_LocationName"));
         menu.NextWorld();
         Assert.True(Part(menu, "m_StarContainer").activeSelf);
         Assert.Equal("04/12", Text(menu, "m_StarCount"));
@@ -147,12 +148,12 @@ public class MenusTests : GameTest
         MenuLevelSelect levels = LevelSelect();
         Menus.OpenMenu<MenuWorldSelect, WorldSelectData>(new WorldSelectData());
         WorldSelectMenuItem[] items = Part(worlds, "m_ScrollRect").GetComponentsInChildren<WorldSelectMenuItem>();
-        Assert.Equal(new[] { "WORLD_CAFE", "WORLD_DINER" }, items.Select(i => Text(i, "m_Name")));
+        Assert.Equal(new[] { "CAFE", "DINER" }, items.Select(i => Text(i, "m_Name")));
         Assert.Equal(new[] { false, true }, items.Select(i => Part(i, "m_LockObject").activeSelf));
 
         items[1].WorldSelected();
         Assert.Equal(GameMenu.MenuStateEnum.Open, levels.MenuState);
-        Assert.Equal("WORLD_DINER", Text(levels, "m_LocationName"));
+        Assert.Equal("DINER", Text(levels, "m_LocationName"));
         levels.ButtonBack();
         Assert.Equal(GameMenu.MenuStateEnum.Open, worlds.MenuState);
         Assert.Equal(2, Part(worlds, "m_ScrollRect").GetComponentsInChildren<WorldSelectMenuItem>().Length);
@@ -163,7 +164,7 @@ public class MenusTests : GameTest
     {
         MenuWorldUnlock popup = Build<MenuWorldUnlock>();
         Menus.OpenMenu<MenuWorldUnlock, WorldUnlockData>(new WorldUnlockData { m_World = WorldDataDB.Get("World_Diner") });
-        Assert.Equal("World_DinerUnlocked", Text(popup, "m_Title"));
+        Assert.Equal("The diner is open!", Text(popup, "m_Title"));
         Assert.NotNull(Part(popup, "m_Image").GetComponent<Image>().sprite);
 
         popup.ClickPlay();
@@ -261,8 +262,8 @@ public class MenusTests : GameTest
         MenuLevelEnd end = LevelEnd();
         Menus.OpenMenu<MenuLevelEnd, LevelEndMenuData>(new LevelEndMenuData { m_Victory = true, m_Level = 2, m_Stars = 2, m_FirstTime = true });
         Assert.Equal("Level 2", Text(end, "m_LevelText"));
-        Assert.Equal("Level_2_Name", Text(end, "m_LevelNameText"));
-        Assert.Equal("LevelEnd_2", Text(end, "m_ResultText"));
+        Assert.Equal("Milk run", Text(end, "m_LevelNameText"));
+        Assert.Equal("Great!", Text(end, "m_ResultText"));
         Assert.Equal(new[] { true, true, false, false }, Get<MenuLevelEnd.StarObjects[]>(end, "m_Stars").Select(s => s.m_Objects[0].activeSelf));
         Assert.True(MasterAudio.IsSoundGroupPlaying("ui_win_cheer1"));
         Assert.Equal(3, Player.CurrentUser.m_LastLevel);
@@ -387,7 +388,7 @@ public class MenusTests : GameTest
         Assert.Equal("Level 50", Text(end, "m_LevelText"));
         Assert.False(Part(end, "m_StarContainer").activeSelf);
         panel.OpenLevelSelect();
-        Assert.Equal("WORLD_CAFE", Text(levels, "m_LocationName"));
+        Assert.Equal("CAFE", Text(levels, "m_LocationName"));
         panel.OpenTitle();
         Assert.Equal(GameMenu.MenuStateEnum.Open, title.MenuState);
     }

@@ -168,11 +168,20 @@ public class RewardTests : GameTest
     }
 
     [Fact]
-    public void Job90_NewItemShowsItsRentalAndEquipsIt()
+    public void Job90_ANewRentalFromAChestOpensTheNewItemWhichShowsItsTimeAndEquipsIt()
     {
-        Wallet.AddTemporaryItem("Pen_Gold", string.Empty);
+        ServerTime(new DateTime(2024, 3, 1, 12, 0, 0));
+        Wallet.AddChest(ChestDataDB.Get("TimeChest"));
+        ServerTime(new DateTime(2024, 3, 1, 16, 0, 0));
+        Menu<MenuChestOpen>(m =>
+        {
+            ChestOpenItem cell = Get<ChestOpenItem>(m, "m_Prefab");
+            Set(cell, "m_Anim", cell.gameObject.AddComponent<ZoopAnimation>());
+        });
         MenuNewItem menu = Menu<MenuNewItem>();
-        Menus.OpenMenu<MenuNewItem, NewItemData>(new NewItemData { m_Item = ItemDataDB.Get("Pen_Gold") });
+        Assert.True(Wallet.GetChestsOfType(ChestType.Time)[0].Claim());
+        Assert.True(EngineHost.RunUntil(() => menu.gameObject.activeSelf, 600));
+        Assert.Equal("Pen_Gold", menu.MenuData.m_Item.ID);
         Assert.Equal("Duration: 24h", Get<Text>(menu, "m_ItemDuration").text);
 
         menu.Equip();

@@ -208,6 +208,7 @@ public class ServicesTests : GameTest
         Assert.InRange(away.m_Delay, tomorrowAt18 - 60, tomorrowAt18 + 60);
         // The chest reminder comes when its 4 hours are up, not at once.
         Assert.InRange(chest.m_Delay, 4 * 3600 - 60, 4 * 3600);
+        Assert.Equal("Your Time chest is ready!", chest.m_Header);
     }
 
     [Fact]

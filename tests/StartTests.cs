@@ -75,6 +75,17 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void Boot_AsksTheServerClockSoADueDailyResetNeedsNoFocus()
+    {
+        GoOnline("CA");
+        Player.UserWallet.ClaimDailyAction("DailyLoginReward");
+        EngineHost.Build<StartSceneManager>("StartSceneManager");
+
+        Assert.True(EngineHost.RunUntil(() => Player.UserWallet.GetDailyActionCount("DailyLoginReward") == 0, 600));
+        Assert.True(DailyResetManager.Instance.TimeUntilReset() > System.TimeSpan.Zero);
+    }
+
+    [Fact]
     public void EndpointCheck_FetchesThisBuildsEndpointFile()
     {
         GoOnline("CA");

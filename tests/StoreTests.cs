@@ -192,7 +192,7 @@ public class StoreTests : GameTest
         BundleStoreItem bundle = (BundleStoreItem)Tile(store, 0, "NoAdsBundle");
         Assert.True(Get<GameObject>(bundle, "m_PackContainer").activeSelf);
         Assert.Equal(new[] { "x1", "x3000" }, Get<List<BundleObject>>(bundle, "m_Entries").Select(o => Get<Text>(o, "m_Quantitiy").text));
-        Assert.Equal("STORE_NOADSBUNDLE", Get<Text>(bundle, "m_NameText").text);
+        Assert.Equal("NO ADS BUNDLE", Get<Text>(bundle, "m_NameText").text);
         Assert.False(Get<GameObject>(Tile(store, 0, "NoAds"), "m_PackContainer").activeSelf);
 
         bundle.ClickItem();
@@ -240,7 +240,7 @@ public class StoreTests : GameTest
         Wallet.AddItemToInventory(PlayerWallet.CASHITEMID, 320);
         MenuStore store = OpenStore(3);
         Tile(store, 3, "Cup_Blue").ClickItem();
-        Assert.Equal("Item_Cup_Blue", Get<Text>(confirm, "m_Header").text);
+        Assert.Equal("Blue cup", Get<Text>(confirm, "m_Header").text);
         Assert.Equal("500", Get<Text>(confirm, "m_Cost").text);
         Assert.Equal(ColorManager.GetColor("RejectRed"), Get<Text>(confirm, "m_Cost").color);
         Assert.True(Get<Image>(confirm, "m_SecondaryImage").gameObject.activeSelf);

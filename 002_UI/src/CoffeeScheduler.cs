@@ -53,7 +53,7 @@ public class CoffeeScheduler : BaseScheduler
                 Notification notif = new Notification
                 {
                     m_Id = data.ID,
-                    m_Header = LocUtil.Localize(data.Title, lowestChest.Title),
+                    m_Header = LocUtil.Localize(data.Title, LocUtil.Localize(lowestChest.Title)),
                     m_Body = LocUtil.Localize(data.Body),
                     m_Delay = lowestChest.CurrentVal(),
                     m_Priority = 1,

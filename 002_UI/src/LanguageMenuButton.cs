@@ -1,3 +1,4 @@
+using I2.Loc;
 using UnityEngine;
 
 public class LanguageMenuButton : MonoBehaviour
@@ -18,6 +19,7 @@ public class LanguageMenuButton : MonoBehaviour
 	{
 		// The setting is stored before LoadVelcro runs.
 		Player.CurrentUser.Settings.m_Language = m_Language;
+		LocalizationManager.CurrentLanguage = m_Language;
 		GameStateManager.Instance.LoadVelcro();
 	}
 }

@@ -44,5 +44,6 @@ public class MissingLiquid : MonoBehaviour
         }
 
         m_CurrentTime += m_Increasing ? Time.deltaTime * m_Speed : Time.deltaTime * -1 * m_Speed;
+        m_Transform.eulerAngles = Vector3.Lerp(m_StartRot, m_EndRot, m_CurrentTime);
     }
 }

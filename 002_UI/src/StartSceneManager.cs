@@ -68,6 +68,7 @@ public class StartSceneManager : MonoBehaviour
         {
             yield return null;
         }
+        DailyResetManager.Instance.GetTime();
 
         //Ads
         SetupAds();

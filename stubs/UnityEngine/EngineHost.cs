@@ -201,7 +201,8 @@ namespace UnityEngine
         /// Builds what a scene would hold: a GameObject with the component whose null serialized
         /// references to a Component, GameObject or ScriptableObject are filled with blank
         /// placeholders (children named after the field, filled the same way to a small depth), except
-        /// the fields named in leaveEmpty. configure sets the designer's values before Awake runs.
+        /// the fields named in leaveEmpty; null serialized strings load as "", as Unity's do.
+        /// configure sets the designer's values before Awake runs.
         /// </summary>
         public static T Build<T>(string name = null, Action<T> configure = null, params string[] leaveEmpty) where T : Component
         {
@@ -259,6 +260,10 @@ namespace UnityEngine
                 else if (typeof(ScriptableObject).IsAssignableFrom(t))
                 {
                     f.SetValue(target, ScriptableObject.CreateInstance(t));
+                }
+                else if (t == typeof(string) && f.GetValue(target) == null)
+                {
+                    f.SetValue(target, string.Empty);
                 }
             }
         }
