@@ -145,15 +145,20 @@ public class RewardTests : GameTest
         Assert.Equal(100, Wallet.GetCashAmount());
     }
 
-    [Fact]
-    public void Job89_ChestOpeningRevealsEachRewardAfterTheOpenAnimation()
+    /// <summary>The chest menu, whose reward cell zooms itself in.</summary>
+    static MenuChestOpen ChestMenu()
     {
-        // The reward cell zooms itself in.
-        MenuChestOpen menu = Menu<MenuChestOpen>(m =>
+        return Menu<MenuChestOpen>(m =>
         {
             ChestOpenItem cell = Get<ChestOpenItem>(m, "m_Prefab");
             Set(cell, "m_Anim", cell.gameObject.AddComponent<ZoopAnimation>());
         });
+    }
+
+    [Fact]
+    public void Job89_ChestOpeningRevealsEachRewardAfterTheOpenAnimation()
+    {
+        MenuChestOpen menu = ChestMenu();
         Wallet.AddChest(Wallet.GetNextChestData());
         BaseChest chest = Wallet.GetChestsOfType(ChestType.Star)[0];
         chest.DeductPoints(10);
@@ -173,11 +178,7 @@ public class RewardTests : GameTest
         ServerTime(new DateTime(2024, 3, 1, 12, 0, 0));
         Wallet.AddChest(ChestDataDB.Get("TimeChest"));
         ServerTime(new DateTime(2024, 3, 1, 16, 0, 0));
-        Menu<MenuChestOpen>(m =>
-        {
-            ChestOpenItem cell = Get<ChestOpenItem>(m, "m_Prefab");
-            Set(cell, "m_Anim", cell.gameObject.AddComponent<ZoopAnimation>());
-        });
+        ChestMenu();
         MenuNewItem menu = Menu<MenuNewItem>();
         Assert.True(Wallet.GetChestsOfType(ChestType.Time)[0].Claim());
         Assert.True(EngineHost.RunUntil(() => menu.gameObject.activeSelf, 600));
