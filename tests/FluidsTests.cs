@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Core;
 using DarkTonic.MasterAudio;
 using MoreMountains.NiceVibrations;
@@ -204,7 +205,8 @@ public class FluidsTests : GameTest
     [Fact]
     public void MugWearsTheCustomisedFaceAndCupAndReactsToMovesFailureAndHits()
     {
-        Player.SetPlayerData(new PlayerSaveData());
+        // A level, whose LineDrawer draws the line that the cup strikes below.
+        GameplayTests.Started(1);
         Player.UserWallet.SetCustomizationItem(CustomizationManager.CustomizationType.CupFace, "Face_Cat");
         Mug mug = Cup();
         EngineHost.Step();
@@ -222,8 +224,8 @@ public class FluidsTests : GameTest
         mug.CancelFail();
         Assert.Contains("idle", face.SetTriggers);
 
-        BoxCollider2D line = new GameObject("LineCollider", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
-        line.gameObject.layer = LayerMask.NameToLayer("Line");
+        GameplayTests.Stroke(new Vector2(-3f, 2f), new Vector2(-1f, 2f));
+        Collider2D line = GameplayTests.Lines().Single().GetComponentInChildren<CapsuleCollider2D>();
         PhysicsHost.Collision(mug.GetComponent<Collider2D>(), line, PhysicsHost.Phase.Enter, new Vector2(0.5f, 0f));
         Assert.False(MasterAudio.IsSoundGroupPlaying("fx_cup_impact"));
         PhysicsHost.Collision(mug.GetComponent<Collider2D>(), line, PhysicsHost.Phase.Enter, new Vector2(2f, 0f));

@@ -1,8 +1,8 @@
 // Stand-in for Unity's UnityEngine.Resources (the engine is not on this machine). It reads the
 // Resources folder that the host names: a TextAsset from <path>.json or .txt, a ScriptableObject
 // from <path>.json (its serialized fields), a prefab from the placeholder file <path>.prefab.json
-// that lists the component types the game reads from it. Art is a blank placeholder; what has no
-// file is null, as in Unity.
+// that lists the component types the game reads from it and, where it names one, its layer. Art is
+// a blank placeholder; what has no file is null, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,7 +76,9 @@ namespace UnityEngine
         {
             JObject data = JObject.Parse(json);
             Type[] types = data["components"].Select(t => FindType((string)t)).ToArray();
-            return EngineHost.BuildObject(name, types, null, true);
+            GameObject prefab = EngineHost.BuildObject(name, types, null, true);
+            prefab.layer = (int?)data["layer"] ?? prefab.layer;
+            return prefab;
         }
 
         internal static Type FindType(string name)
