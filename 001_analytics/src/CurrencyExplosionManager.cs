@@ -104,7 +104,7 @@ using UnityEngine.Events;
 
                 if (m_IconExplosionList.Count > MAX_EXPLOSION_COUNT)
                 {
-                    m_IconExplosionList[750].ForceAllEvents();
+                    m_IconExplosionList[0].ForceAllEvents();
                 }
                 animationHandler = (GameObject.Instantiate(source)as UITranslateToAnimationHandler);
                 m_IconExplosionList.Add(animationHandler);

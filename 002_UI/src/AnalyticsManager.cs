@@ -37,7 +37,6 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
             yield return null;
 
             //Load for game analytics stuff
-            initialized = true;
             BuildSettings buildSettings = Resources.Load<BuildSettings>("build_settings");
 
             //Setup our custom analytics stuff
@@ -51,6 +50,9 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 
             yield return null;
             yield return null;
+
+            // Set with no yield before m_Data is assigned, so no event or pause finds it null.
+            initialized = true;
 
             // Subscribed before m_Data is assigned. There is no yield between here and the
             // assignment, so the coroutine reaches it first.
@@ -198,6 +200,11 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
             // Only a break longer than MinTimeBetweenSessions starts a new session. A shorter
             // break keeps the same one.
             SendSessionStartEvent("App Focus");
+        }
+        else
+        {
+            // The session goes on, so its pause time is no longer its end.
+            m_Data.SessionEndTimestamp = 0;
         }
     }
 
@@ -361,8 +368,10 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
         eventDict.Add("session_duration", TimeSpan.FromTicks(m_Data.SessionEndTimestamp - m_Data.SessionStartTime).TotalSeconds);
 
         Analytics.Instance.sendEvent("session_end", eventDict);
-        // Cleared so that SessionBreakWasTooLong stays false until the next pause.
+        // Cleared and saved so that SessionBreakWasTooLong stays false until the next pause, on
+        // the next launch too.
         m_Data.SessionEndTimestamp = 0;
+        SaveAnalyticsData();
     }
 
     public void SendLevelStartEvent(int levelIndex)

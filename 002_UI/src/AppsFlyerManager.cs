@@ -47,11 +47,13 @@ public class AppsFlyerManager : Singleton<AppsFlyerManager>
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			//send app to background
-			AndroidJavaClass androidObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject pluginClass = androidObject.GetStatic<AndroidJavaObject>("currentActivity");
-			// Only valid on Android. true moves the task back even when this is not the root
-			// activity.
-			pluginClass.Call<bool>("moveTaskToBack", true);
+			using (AndroidJavaClass androidObject = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (AndroidJavaObject pluginClass = androidObject.GetStatic<AndroidJavaObject>("currentActivity"))
+			{
+				// Only valid on Android. true moves the task back even when this is not the root
+				// activity.
+				pluginClass.Call<bool>("moveTaskToBack", true);
+			}
 		}
 	}
 
@@ -77,11 +79,12 @@ public class AppsFlyerManager : Singleton<AppsFlyerManager>
         JsonSerializerSettings settings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
             try
             {
-                 conversionData = JsonConvert.DeserializeObject<ConversionData>(conversionDataJson, settings);
+                 conversionData = JsonConvert.DeserializeObject<ConversionData>(conversionDataJson, settings) ?? conversionData;
             }
             catch (System.Exception ex)
             {
-                // On failure, conversionData keeps its previous value, null if none.
+                // On failure, as on empty data, conversionData keeps its previous value, null if
+                // none.
                 Debug.LogWarning("Couldn't parse the conversion data into an object: " + ex.Message);
             }
     }

@@ -259,8 +259,8 @@ public class AudioManager : Singleton<AudioManager>
 		if( m_markerPlaySoundResult != null && m_markerPlaySoundResult.ActingVariation != null && m_markerPlaySoundResult.ActingVariation.IsPlaying )
 		{
 			m_markerPlaySoundResult.ActingVariation.FadeOutNow();
-			m_markerPlaySoundResult = null;
 		}
+		m_markerPlaySoundResult = null;
 
 		// Stop filling cup sound.
 		if( m_cupFillPlaySoundResult != null && m_cupFillPlaySoundResult.ActingVariation != null && m_cupFillPlaySoundResult.ActingVariation.IsPlaying )

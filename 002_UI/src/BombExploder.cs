@@ -127,7 +127,11 @@ public class BombExploder : LevelObject, IAnimationTriggerable
             }
         }
 
-        rigidbody.AddForce(explosionDir * explosionForce);
+        // Static pieces have no body to push.
+        if (rigidbody != null)
+        {
+            rigidbody.AddForce(explosionDir * explosionForce);
+        }
     }
 
     public override void Reset()

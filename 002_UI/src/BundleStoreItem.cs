@@ -27,6 +27,12 @@ public class BundleStoreItem : StoreItem
 		// Hiding the prefab also makes every new copy start inactive.
 		m_ObjectPrefab.gameObject.SetActive(false);
 
+		// Entries past this bundle's items stay hidden.
+		foreach (BundleObject entry in m_Entries)
+		{
+			entry.gameObject.SetActive(false);
+		}
+
 		if (moreThanOne)
 		{
 			int i = 0;

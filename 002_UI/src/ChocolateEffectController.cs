@@ -35,6 +35,11 @@ public class ChocolateEffectController : MonoBehaviour
         if (m_Tex != null)
         {
             m_Tex.Release();
+            if (m_FxCamera != null)
+            {
+                m_FxCamera.targetTexture = null;
+            }
+            DestroyImmediate(m_Tex);
             m_Tex = null;
         }
     }

@@ -66,7 +66,7 @@ public class Clamp : LevelObject
     /// </summary>
     public override void Reset()
     {
-        if(!string.IsNullOrEmpty(m_TriggerName))
+        if(m_Anim != null && !string.IsNullOrEmpty(m_TriggerName))
         {
             m_Anim.ResetTrigger(m_TriggerName);
         }

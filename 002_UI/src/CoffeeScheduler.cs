@@ -115,9 +115,9 @@ public class CoffeeScheduler : BaseScheduler
                         m_Color = m_NotifColor
                     };
                     DateTime nextTime = DateTime.Now.Date;
-                    // Strict comparison keeps today while the current hour equals the trigger
-                    // hour, so at 18:40 with hour 18 the delay comes out negative.
-                    if (DateTime.Now.Hour > data.TriggerTime.Value)
+                    // From the trigger hour on it is tomorrow's, so at 18:40 with hour 18 the
+                    // delay is 23 hours 20 minutes.
+                    if (DateTime.Now.Hour >= data.TriggerTime.Value)
                     {
                         nextTime = nextTime.AddDays(1).Date;
                     }
@@ -154,7 +154,7 @@ public class CoffeeScheduler : BaseScheduler
                     m_Color = m_NotifColor
                 };
                 DateTime nextTime = DateTime.Now.Date;
-                if (DateTime.Now.Hour > data.TriggerTime.Value)
+                if (DateTime.Now.Hour >= data.TriggerTime.Value)
                 {
                     nextTime = nextTime.AddDays(1).Date;
                 }
@@ -273,8 +273,8 @@ public class TimeChest : BaseChest
         {
             TimeSpan span = TimeSpan.FromSeconds(m_OpenTime - Singleton<DailyResetManager>.Instance.CurrentServerTimeInLocal().TotalSeconds());
 
-            // Only the Hours and Minutes parts are shown, so whole days are left out of the text.
-            hours = span.Hours;
+            // Whole days count in the hours, so 26 hours show as 26.
+            hours = (int)span.TotalHours;
             minutes = span.Minutes;
         }
         return LocUtil.Localize("Time", hours.ToString(), minutes.ToString());

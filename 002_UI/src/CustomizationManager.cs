@@ -27,7 +27,7 @@ public class CustomizationManager : Singleton<CustomizationManager>
         CustomizationData data = CustomizationDataDb.Get(Player.UserWallet.GetCustomizationItem(type));
         if (data == null )
         {
-            data = CustomizationDataDb.Get(Player.UserWallet.GetCustomizationItem(type));
+            data = CustomizationDataDb.Get(PlayerWallet.GetDefaultCustomizationItem(type));
         }
         string path = data.AssetName;
 		T item = (T)null;

@@ -35,6 +35,7 @@ public class FluidSource : LevelObject
     private float m_CachedDelay;
     private Coroutine m_StartCoroutine;
     private bool m_EmptyLock;
+    private int m_CachedAmount;
 
     /* prototype deflector prefab */
     [SerializeField] private GameObject m_TriDeflectorPrefab;
@@ -55,12 +56,13 @@ public class FluidSource : LevelObject
     {
         if (!ignoreVals)
         {
-            // With ignoreVals the serialized delay and amount are kept, but the delay is still
-            // cached so Reset can restore it.
+            // With ignoreVals the serialized delay and amount are kept, but both are still cached
+            // so Reset can restore them.
             m_CachedDelay = m_Delay = delay;
             m_AmountOfFluid = amount;
         }
         else m_CachedDelay = m_Delay;
+        m_CachedAmount = m_AmountOfFluid;
         m_Timer.SetActive(m_Delay > 0);
         m_TimerText.text = Mathf.Round(m_Delay).ToString();
         m_EmptyAction = action;
@@ -69,8 +71,8 @@ public class FluidSource : LevelObject
         var extra = FloatPropertyDB.GetFloat("ExtraFluid");
         // Example: amount 100 and ExtraFluid 0.5 give m_MaxFluid 150; the cast truncates any
         // fraction of the extra.
-        extra *= amount;
-        m_MaxFluid = amount + (int)extra;
+        extra *= m_AmountOfFluid;
+        m_MaxFluid = m_AmountOfFluid + (int)extra;
 
         // initial animation
         UpdateDispensorAnims();
@@ -88,6 +90,10 @@ public class FluidSource : LevelObject
         m_LastFuildTime = 0;
         m_StartedEmitting = false;
         m_DispensedFluid = 0;
+        // A refill used in the last play is taken back.
+        m_AmountOfFluid = m_CachedAmount;
+        m_ExtraFluid = 0;
+        m_EmptyLock = false;
         m_Delay = m_CachedDelay;
         m_Timer.SetActive(m_Delay > 0);
         m_TimerText.text = Mathf.Round(m_Delay).ToString();
@@ -144,7 +150,7 @@ public class FluidSource : LevelObject
             UpdateDispensorAnims();
 
         // end check
-        if (m_DispensedFluid >= m_AmountOfFluid && m_ExtraFluid == 0 && !m_EmptyLock)
+        if (!m_FinishedEmitting && m_DispensedFluid >= m_AmountOfFluid && m_ExtraFluid == 0 && !m_EmptyLock)
         {
             m_FinishedEmitting = true;
             m_EmptyAction.Invoke(this);

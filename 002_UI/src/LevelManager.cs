@@ -215,6 +215,14 @@ public class LevelManager : MonoBehaviour
 
         m_Results = new LevelResults();
         ++m_PlayCount;
+        m_Results.m_playCount = m_PlayCount;
+
+        // The replay starts at normal speed with slow motion ready again; StopAllCoroutines ends
+        // a slow-motion ramp still running, the only coroutine left once Start has finished.
+        StopAllCoroutines();
+        m_TimeScaled = false;
+        m_TimeLerpTimer = 0.0f;
+        s_MaxTimeScale = Time.timeScale = 1;
 
         // m_Results was just replaced, so its hint value is 0 here.
         if (m_PlayCount >= FloatPropertyDB.GetFloat("SuggestHintCount") && m_Results.m_usedHintPow < 1 && Player.CurrentUser.GetStarsForLevel(m_Data.LevelIndex) < 4)
@@ -794,7 +802,8 @@ public class LevelManager : MonoBehaviour
         s_MaxTimeScale = timeScale;
         m_TimeScaled = true;
 
-        while (Time.timeScale > timeScale)
+        // The ramp ends with the level, whose end sequence runs at normal speed.
+        while (Time.timeScale > timeScale && !m_LevelEnding)
         {
             m_TimeLerpTimer += 1.0f * Time.deltaTime;
             Time.timeScale = Mathf.Lerp(1, timeScale, m_TimeLerpTimer);

@@ -50,11 +50,11 @@ public class LevelObject : MonoBehaviour
         m_Trans.localScale = m_Scale;
         m_Trans.localPosition = m_Pos;
 
-        // Zeroing rotation and angular velocity stops a physics body from spinning on after the
-        // transform is restored.
+        // Restoring the body's rotation and zeroing its angular velocity stops a physics body from
+        // spinning on after the transform is restored.
         if (m_Rigidbody != null)
         {
-            m_Rigidbody.rotation = 0;
+            m_Rigidbody.rotation = m_Rot.z;
             m_Rigidbody.angularVelocity = 0.0f;
         }
     }

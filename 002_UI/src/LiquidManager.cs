@@ -238,7 +238,8 @@ public class LiquidManager : MonoBehaviour
 		LiquidManager inst = LiquidManager.Instance;
 
 		CollisionStatus coll;
-		// The collided particle's entry is searched only when the collidee has none.
+		// Both entries are searched, since RegisterCollision may have stored the pair under either
+		// particle.
 		if (inst.m_CollidingParticles.TryGetValue(collidee, out coll))
 		{			
 			if (coll.m_Collidees.Contains(collided))
@@ -246,7 +247,7 @@ public class LiquidManager : MonoBehaviour
 				coll.m_Collidees.Remove(collided);
 			}
 		}
-		else if(inst.m_CollidingParticles.TryGetValue(collided, out coll))
+		if(inst.m_CollidingParticles.TryGetValue(collided, out coll))
 		{
 			if (coll.m_Collidees.Contains(collidee))
 			{

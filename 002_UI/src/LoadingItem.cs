@@ -55,6 +55,8 @@ public class LoadingItem : MonoBehaviour
 
     public void Show()
     {
+        // A close still pending from an earlier Hide must not turn the screen off again.
+        m_ClosePlaying = false;
         if(m_InAnim != null)
         {
             m_OpenPlaying = true;

@@ -31,8 +31,8 @@ public class MenuChestOpen : PopupMenu<ChestOpenData>
 
     protected override void OnSetup(ChestOpenData menuData)
     {
-        // Setup can run again on a reused popup; existing cells mean the rewards were already
-        // built and animated, so this returns early to avoid duplicates.
+        // Setup runs again when the new-item popup over this one closes; existing cells mean the
+        // rewards were already built and animated, so this returns early to avoid duplicates.
         if (m_Entries.Count > 0)
         {
             return;
@@ -67,6 +67,19 @@ public class MenuChestOpen : PopupMenu<ChestOpenData>
         }
 
         StartCoroutine(AnimateOpen());
+    }
+
+    /// <summary>
+    /// The cells go with the close, so the next chest builds its own.
+    /// </summary>
+    protected override void OnClosed()
+    {
+        foreach (ChestOpenItem cell in m_Entries)
+        {
+            Destroy(cell.gameObject);
+        }
+        m_Entries.Clear();
+        m_Menu = null;
     }
 
     IEnumerator AnimateOpen()

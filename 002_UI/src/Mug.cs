@@ -185,7 +185,10 @@ public class Mug : LevelObject
 
         yield return new WaitForSeconds(1.1f);
        
-        m_StarAnim.SetActive(false);
+        if (m_StarAnim != null)
+        {
+            m_StarAnim.SetActive(false);
+        }
 
 
 

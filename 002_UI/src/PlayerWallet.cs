@@ -225,8 +225,18 @@ public class PlayerWallet
         string id;
         if (!m_Customization.TryGetValue(type, out id))
         {
-            s_DefaultCustomization.TryGetValue(type, out id);
+            id = GetDefaultCustomizationItem(type);
         }
+        return id;
+    }
+
+    /// <summary>
+    /// The item every player owns for the slot.
+    /// </summary>
+    public static string GetDefaultCustomizationItem(CustomizationManager.CustomizationType type)
+    {
+        string id;
+        s_DefaultCustomization.TryGetValue(type, out id);
         return id;
     }
 

@@ -52,8 +52,8 @@ public class PurchaseManager : Singleton<PurchaseManager>
 			{
 				if (payload != null && payload.iap_success)
 				{
-					IAPData iapData = IAPDataDB.ByProductID(id);
-					StoreData storeData = StoreDataDB.ByIAPID(iapData.ProductID);
+					IAPData iapData = IAPDataDB.Get(id);
+					StoreData storeData = StoreDataDB.ByIAPID(iapData.ID);
 					PurchaseIAPSuccess();
 					AnalyticsManager.Instance.SendIAPPurchaseSuccessEvent(source, storeData);
 				}

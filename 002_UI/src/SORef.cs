@@ -69,7 +69,7 @@ public class SORef<T> : SORefBase where T : ScriptableObject
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return m_Reference == null ? 0 : m_Reference.GetInstanceID();
     }
 
     public override string ToString()

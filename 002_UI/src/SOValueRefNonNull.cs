@@ -75,7 +75,7 @@ public class SOValueRefNonNull<T, V> : SOValueRefNonNullBase where T : SOValue<V
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return m_Reference == null ? 0 : m_Reference.GetInstanceID();
     }
 
     public override string ToString()

@@ -62,6 +62,7 @@ public class BaseServerMessageHandler {
 				OnError();
 			}
 		}
+		m_WWW.Dispose();
 	}
 
 	//============================================================================================ PUBLIC

@@ -24,8 +24,11 @@ public class SortFX : MonoBehaviour
     {
       this.m_Particles = this.GetComponent<ParticleSystemRenderer>();
       // Same offset scheme for the particle renderer, e.g. order 2 under a menu at 50 draws at 52.
-      this.m_SortOrder = ((Renderer) this.m_Particles).sortingOrder;
-      ((Renderer) this.m_Particles).sortingOrder = this.m_RootCanvas.sortingOrder + this.m_SortOrder;
+      if ((Object) this.m_Particles != (Object) null)
+      {
+        this.m_SortOrder = ((Renderer) this.m_Particles).sortingOrder;
+        ((Renderer) this.m_Particles).sortingOrder = this.m_RootCanvas.sortingOrder + this.m_SortOrder;
+      }
     }
   }
 

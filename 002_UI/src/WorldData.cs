@@ -28,13 +28,13 @@ public class WorldData : Data {
 		string[] values = m_WorldRotation.Split(',');
 		Vector3 rot = Vector3.one;
 		if (values.Length >= 1) {
-			rot.x = float.Parse(values[0]);
+			rot.x = float.Parse(values[0], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if (values.Length >= 2) {
-			rot.y = float.Parse(values[1]);
+			rot.y = float.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		if (values.Length >= 3) {
-			rot.z = float.Parse(values[2]);
+			rot.z = float.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		m_RotX = rot.x;

@@ -34,7 +34,7 @@ namespace UI
 
         private float m_LineLen;
         private bool m_IsCurrentlyDrawing;
-        private bool m_DrawingAllowed;
+        private bool m_DrawingAllowed = true;
         private bool m_ShouldUpdateInk;
 
         /* settings */
@@ -151,7 +151,7 @@ namespace UI
             }
 
             /* Check if the player is allowed to start drawing a line */
-            if (Input.GetMouseButton(0) && !m_IsCurrentlyDrawing)
+            if (Input.GetMouseButton(0) && !m_IsCurrentlyDrawing && m_DrawingAllowed)
             {
                 StartDrawing();
             }
@@ -379,6 +379,8 @@ namespace UI
         private void DeleteHints()
         {
             var hintParent = GameObject.Find("hint_parent");
+            if (hintParent == null)
+                return;
             foreach (Transform t in hintParent.transform)
                 Destroy(t.gameObject);
         }
@@ -594,15 +596,16 @@ namespace UI
 
         public override void Reset()
         {
-            m_Started = false;
-            m_TotalInk = m_StartingInk;
-            m_ShouldUpdateInk = true;
-            m_MaxInkCounter = m_MaxInk;
-            // The line in progress is finished first, so the loop below also destroys it.
+            // The line in progress is finished first, so the loop below also destroys it and the
+            // ink it gives back is replaced by the refill.
             if (m_IsCurrentlyDrawing)
             {
                 StopDrawing();
             }
+            m_Started = false;
+            m_TotalInk = m_StartingInk;
+            m_ShouldUpdateInk = true;
+            m_MaxInkCounter = m_MaxInk;
             foreach(var l in m_DrawnLines)
                 Destroy(l);
             m_DrawnLines.Clear();

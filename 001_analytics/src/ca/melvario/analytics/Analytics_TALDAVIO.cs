@@ -7,6 +7,7 @@ namespace ca.melvario.analytics {
     using System.Collections;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
     using System.Text;
     using UnityEngine;
     using System;
@@ -16,7 +17,8 @@ namespace ca.melvario.analytics {
     /// <summary>
     /// Events are queued as a JSON string list in a main file under persistentDataPath. While a
     /// batch send is in flight, new events go to a second backup file. After a successful send, the
-    /// backup replaces the main file, which drops the batch just sent.
+    /// backup, behind the records the service refused and those past the batch, replaces the main
+    /// file, which drops the records just delivered.
     /// </summary>
     public class Analytics_TALDAVIO : Singleton<Analytics_TALDAVIO> {
         string app_id = "id.not.set";
@@ -31,6 +33,7 @@ namespace ca.melvario.analytics {
 
         string client_id;
         const float send_delay = 3.0f;
+        const int max_batch_records = 500;
         string session_id;
 
         string firehose_name;
@@ -100,8 +103,8 @@ namespace ca.melvario.analytics {
                 city = (string)j["city"];
                 geo_as = (string)j["as"];
                 isp = (string)j["isp"];
-                lon = (double)j["lon"];
-                lat = (double)j["lat"];
+                lon = Convert.ToDouble(j["lon"]);
+                lat = Convert.ToDouble(j["lat"]);
                 zip = (string)j["zip"];
                 PlayerPrefs.SetString("ecganalytics_geo", json);
             }
@@ -142,6 +145,10 @@ namespace ca.melvario.analytics {
                 return;
             }
 
+            // A batch request takes at most max_batch_records; the rest wait for the next send.
+            List<string> unsent = data.Skip(max_batch_records).ToList();
+            data = data.Take(max_batch_records).ToList();
+
             is_sending = true;
 
             foreach(string s in data) {
@@ -163,9 +170,14 @@ namespace ca.melvario.analytics {
                     Debug.Log("aws success");
                     req = new PutRecordBatchRequest();
                     req.DeliveryStreamName = firehose_name;
-                    // This overwrites the main queue with the backup and then empties the backup.
-                    // It only runs on success, so after a failure the main file still holds the
-                    // events and the next tick rebuilds the batch from disk.
+                    // The records the service refused and those past the batch go ahead of the
+                    // backup, which then overwrites the main queue and is emptied. This only runs
+                    // on success, so after a failure the main file still holds the events and the
+                    // next tick rebuilds the batch from disk.
+                    List<string> kept = data.Where((s, i) => responseObject.Response.RequestResponses[i].ErrorCode != null).ToList();
+                    kept.AddRange(unsent);
+                    kept.AddRange(getQueueFromDisk(true));
+                    saveQueueToDisk(kept, true);
                     promoteBackup();
                 }
             });
