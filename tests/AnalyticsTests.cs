@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Amazon.KinesisFirehose;
 using ca.melvario.analytics;
 using GameAnalyticsSDK;
 using Newtonsoft.Json;
@@ -95,6 +96,16 @@ public class AnalyticsTests : GameTest
 
         EngineHost.Quit();
         Assert.Equal("session_end", Types(Events()).Last());
+
+        // Relaunched ten minutes after the quit, the session that the quit ended is not ended again.
+        data = Saved;
+        if (data.SessionEndTimestamp != 0)
+            data.SessionEndTimestamp -= TimeSpan.FromMinutes(10).Ticks;
+        EngineHost.Reset();
+        ClearStatics();
+        PlayerPrefs.SetString("ANALYTICS", JsonConvert.SerializeObject(data));
+        StartAnalytics();
+        Assert.Equal(new[] { "session_start" }, Types(Events()));
     }
 
     [Fact]
@@ -157,6 +168,25 @@ public class AnalyticsTests : GameTest
         Assert.Equal(new[] { "install", "session_start" }, Types(Delivered()));
         Assert.All(Delivered(), e => Assert.Equal("CA", (string)e["country_code"]));
         Assert.Equal(new[] { "level_start" }, Types(Queue()));
+    }
+
+    [Fact]
+    public void ABatchTakesAtMost500EventsAndTheRecordsTheStreamRefusesStayQueuedInOrder()
+    {
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        GeoLookupStandIn.Start("CA");
+        AmazonKinesisFirehoseClient.Throughput = 100;
+        StartAnalytics();
+        for (int i = 0; i < 501; i++)
+            AnalyticsManager.Instance.SendLevelStartEvent(i);
+
+        Assert.True(EngineHost.RunUntil(() => Delivered().Count > 0));
+        Assert.Equal(100, Delivered().Count);
+        Assert.Equal(403, Queue().Count);
+        AmazonKinesisFirehoseClient.Throughput = int.MaxValue;
+        Assert.True(EngineHost.RunUntil(() => Delivered().Count == 503));
+        Assert.Empty(Queue());
+        Assert.Equal(Enumerable.Range(0, 501), Delivered().Skip(2).Select(e => (int)e["level_index"]));
     }
 
     [Fact]

@@ -94,6 +94,20 @@ public class AudioTests : GameTest
         body.velocity = new Vector2(0f, -6f);
         EngineHost.Step();
         Assert.True(Playing("fx_cup_fall"));
+
+        // A marker loop stopped from outside is let go when the marker slows and when a round starts.
+        audio.UpdateMarkerSound(0.12f);
+        EngineHost.Step();
+        audio.StopSound("ui_marker_loop");
+        EngineHost.RunFor(0.3f);
+        audio.UpdateMarkerSound(0.12f);
+        EngineHost.Step();
+        Assert.True(Playing("ui_marker_loop"));
+        audio.StopSound("ui_marker_loop");
+        audio.SetGameState(AudioManager.GameState.GAMESTATE_GAMEPLAY_START);
+        audio.UpdateMarkerSound(0.12f);
+        EngineHost.Step();
+        Assert.True(Playing("ui_marker_loop"));
     }
 
     [Fact]

@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +57,20 @@ public class DataTests : GameTest
         Assert.Equal("World_Cafe", WorldDataDB.ByWorldIndex(3).ID);
         Assert.Equal("World_Diner", WorldDataDB.ByWorldIndex(0).ID);
         Assert.Equal(new Vector3(0f, 120f, 0f), WorldDataDB.ByWorldIndex(2).WorldRotationVector);
+
+        // The data's decimal point holds whatever the device's locale.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            WorldData world = JsonConvert.DeserializeObject<WorldData>("{\"WorldRotation\": \"0,12.5,-7.25\"}");
+            world.PostEditorFill();
+            Assert.Equal(new Vector3(0f, 12.5f, -7.25f), world.WorldRotationVector);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

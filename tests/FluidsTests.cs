@@ -83,6 +83,18 @@ public class FluidsTests : GameTest
         Assert.All(drops, d => Assert.Equal(1f, d.GetLiquidPcts().GetPercent(LiquidType.liquid_type.COFFEE)));
         Assert.All(drops, d => Assert.Equal(0.1f, Mathf.Abs(d.transform.position.x - 1f), 3));
         Assert.Same(source, emptied[0]);
+        EngineHost.RunFor(0.5f);
+        Assert.Single(emptied);
+
+        // A refill pours half as much again; a replay pours the level's amount alone.
+        source.RefillLiquid();
+        Assert.True(EngineHost.RunUntil(() => emptied.Count == 2, 600));
+        Assert.Equal(7, Object.FindObjectsOfType<LiquidBase>().Length);
+        LiquidManager.Instance.ClearLiquid();
+        source.Reset();
+        source.StartFluid();
+        Assert.True(EngineHost.RunUntil(() => emptied.Count == 3, 600));
+        Assert.Equal(5, Object.FindObjectsOfType<LiquidBase>().Length);
     }
 
     [Fact]
@@ -136,6 +148,14 @@ public class FluidsTests : GameTest
         Assert.Equal(0.5f, milk.GetLiquidPcts().GetPercent(LiquidType.liquid_type.COFFEE));
         Assert.Equal(new Color(0.5f, 0f, 0.5f), milk.GetComponent<SpriteRenderer>().color);
         Assert.Equal(new Color(1f, 0f, 0f), apart.GetComponent<SpriteRenderer>().color);
+
+        // Parted particles stop mixing, even when their pair is kept under the other particle's entry.
+        LiquidBase near = Pour(prefab, LiquidType.liquid_type.COFFEE);
+        LiquidManager.RegisterCollision(apart, coffee);
+        LiquidManager.RegisterCollision(apart, near);
+        LiquidManager.DeRegisterCollision(apart, coffee);
+        EngineHost.Step();
+        Assert.Equal(1f, apart.GetLiquidPcts().GetPercent(LiquidType.liquid_type.COFFEE));
     }
 
     [Fact]

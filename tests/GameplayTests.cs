@@ -203,6 +203,14 @@ public class GameplayTests : GameTest
         Stroke(new Vector2(3f, 0f), new Vector2(3f, 2f));
         Assert.Single(Lines());
 
+        // While drawing is not allowed, a stroke draws nothing and spends no ink.
+        float ink = m_Drawer.InkPct;
+        m_Drawer.AllowDrawing(false);
+        Stroke(new Vector2(-3f, -2f), new Vector2(-1f, -2f));
+        Assert.Single(Lines());
+        Assert.Equal(ink, m_Drawer.InkPct);
+        m_Drawer.AllowDrawing(true);
+
         Input.mousePosition = Screen(Lines()[0].GetComponentInChildren<CapsuleCollider2D>().transform.position);
         Input.PressMouseButton(0);
         EngineHost.Step();

@@ -190,15 +190,22 @@ public class PropsTests : GameTest
     [Fact]
     public void DelayPhysicsHoldsBodyStaticUntilTheFirstLineAndAgainOnReplay()
     {
-        DelayPhysics prop = EngineHost.Build<DelayPhysics>("Crate", d => d.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic, "m_Trans");
+        DelayPhysics prop = EngineHost.Build<DelayPhysics>("Crate", d =>
+        {
+            Set(d, "m_Rigidbody", d.gameObject.AddComponent<Rigidbody2D>());
+            d.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            d.transform.eulerAngles = new Vector3(0f, 0f, 20f);
+        }, "m_Trans");
         Rigidbody2D body = prop.GetComponent<Rigidbody2D>();
         EngineHost.Step();
         Assert.Equal(RigidbodyType2D.Static, body.bodyType);
 
         FirstLine();
         Assert.Equal(RigidbodyType2D.Kinematic, body.bodyType);
+        body.rotation = 75f;
         prop.Reset();
         Assert.Equal(RigidbodyType2D.Static, body.bodyType);
+        Assert.Equal(20f, body.rotation, 3);
     }
 
     [Fact]

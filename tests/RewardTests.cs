@@ -170,6 +170,18 @@ public class RewardTests : GameTest
         Assert.True(EngineHost.RunUntil(() => cells.All(c => c.gameObject.activeSelf), 300));
         Assert.True(Get<GameObject>(menu, "m_StarEffect").activeSelf);
         Assert.Equal("OpenedStarChest", Get<Image>(menu, "m_ChestImage").sprite.name);
+
+        // Closed, the popup lets its cells go, so the next chest shows its own rewards.
+        ChestOpenItem[] first = cells.ToArray();
+        menu.CloseMenu();
+        Assert.True(EngineHost.RunUntil(() => !menu.gameObject.activeSelf, 300));
+        Wallet.AddChest(Wallet.GetNextChestData());
+        chest = Wallet.GetChestsOfType(ChestType.Star)[0];
+        chest.DeductPoints(10);
+        Assert.True(chest.Claim());
+        Assert.Equal(2, cells.Count);
+        Assert.True(EngineHost.RunUntil(() => cells.All(c => c.gameObject.activeSelf), 300));
+        Assert.All(first, c => Assert.True(c == null));
     }
 
     [Fact]

@@ -189,6 +189,16 @@ public class StartTests : GameTest
         loading.SetLoadActive(false, "Default");
         Assert.False(screens[1].gameObject.activeSelf);
         Assert.False(loading.LoadOpen());
+
+        // Shown again while its out animation still plays, a screen stays on.
+        UI.UIBaseAnimationHandler fade = new GameObject("Fade").AddComponent<UI.UIBaseAnimationHandler>();
+        fade.transform.SetParent(screens[2].transform, false);
+        Set(screens[2], "m_OutAnim", fade);
+        loading.SetLoadActive(true, "Splash");
+        loading.SetLoadActive(false, "Splash");
+        loading.SetLoadActive(true, "Splash");
+        EngineHost.RunFor(0.5f);
+        Assert.True(screens[2].gameObject.activeSelf);
     }
 
     [Fact]

@@ -139,6 +139,10 @@ public class WalletTests : GameTest
             Assert.Equal("Ink_Gold", Player.UserWallet.GetCustomizationItem(CustomizationManager.CustomizationType.Ink));
             manager.TryEquip(CustomizationDataDb.Get("Cup_Default"));
             Assert.Equal(3, changes);
+
+            // An item that the data no longer has shows the slot's default.
+            Player.UserWallet.SetCustomizationItem(CustomizationManager.CustomizationType.Cup, "Cup_Retired");
+            Assert.Equal("Cup_Default", manager.GetCustomizationAsset<Material>(CustomizationManager.CustomizationType.Cup).name);
         }
         finally
         {

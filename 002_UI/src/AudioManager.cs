@@ -159,9 +159,12 @@ public class AudioManager : Singleton<AudioManager>
 					m_markerPlaySoundResult.ActingVariation.FadeToVolume( 1, 0.2f );
 				}
 			}
-			else if( m_curMarkerVelocity < m_stopMarkerVelocity && m_markerPlaySoundResult != null && m_markerPlaySoundResult.ActingVariation != null && m_markerPlaySoundResult.ActingVariation.IsPlaying )
+			else if( m_curMarkerVelocity < m_stopMarkerVelocity && m_markerPlaySoundResult != null )
 			{
-				m_markerPlaySoundResult.ActingVariation.FadeOutNow();
+				if( m_markerPlaySoundResult.ActingVariation != null && m_markerPlaySoundResult.ActingVariation.IsPlaying )
+				{
+					m_markerPlaySoundResult.ActingVariation.FadeOutNow();
+				}
 				m_markerPlaySoundResult = null;
 			}
 			m_curMarkerVelocity *= m_markerVelocitySmoothing;
