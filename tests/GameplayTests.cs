@@ -303,6 +303,11 @@ public class GameplayTests : GameTest
         Assert.Equal(0.5f, Time.timeScale);
         Assert.True(Poured().Length > 15);
         Assert.All(new[] { MenuHud.CUPPOWERUP, MenuHud.INKPOWERUP, MenuHud.SLOPOWERUP, MenuHud.FLUIDPOWERUP }, i => Assert.Equal(0, Player.UserWallet.GetItemCount(i)));
+
+        // Leaving the level leaves no slow motion for the next level's pause menu to restore.
+        Object.Destroy(m_Level.gameObject);
+        EngineHost.Step();
+        Assert.Equal(1f, LevelManager.s_MaxTimeScale);
     }
 
     [Fact]

@@ -729,9 +729,9 @@ public class LevelManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Time.timeScale is global, so leaving the level must undo slow motion. -1 marks no level
-        // running.
-        Time.timeScale = 1;
+        // Time.timeScale is global, so leaving the level must undo slow motion, also for the next
+        // level's pause menu. -1 marks no level running.
+        s_MaxTimeScale = Time.timeScale = 1;
         m_CurrentLevel = -1;
     }
 
