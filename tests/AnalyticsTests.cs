@@ -70,6 +70,15 @@ public class AnalyticsTests : GameTest
         Assert.True(EngineHost.RunUntil(() => Types(Events()).Contains("session_start")));
     }
 
+    /// <summary>A new launch of the game that finds the analytics data the last one saved.</summary>
+    static void Relaunch(AnalyticsData saved)
+    {
+        EngineHost.Reset();
+        ClearStatics();
+        PlayerPrefs.SetString("ANALYTICS", JsonConvert.SerializeObject(saved));
+        StartAnalytics();
+    }
+
     [Fact]
     public void FirstRunInstallsAndOnlyALongBreakEndsTheSession()
     {
@@ -86,10 +95,7 @@ public class AnalyticsTests : GameTest
         AnalyticsData data = Saved;
         data.SessionStartTime -= TimeSpan.FromMinutes(30).Ticks;
         data.SessionEndTimestamp -= TimeSpan.FromMinutes(10).Ticks;
-        EngineHost.Reset();
-        ClearStatics();
-        PlayerPrefs.SetString("ANALYTICS", JsonConvert.SerializeObject(data));
-        StartAnalytics();
+        Relaunch(data);
         Assert.Equal(new[] { "session_end", "session_start" }, Types(Events()));
         Assert.InRange((double)Events()[0]["session_duration"], 1199, 1201);
         Assert.Equal(2, Saved.SessionCount);
@@ -101,10 +107,7 @@ public class AnalyticsTests : GameTest
         data = Saved;
         if (data.SessionEndTimestamp != 0)
             data.SessionEndTimestamp -= TimeSpan.FromMinutes(10).Ticks;
-        EngineHost.Reset();
-        ClearStatics();
-        PlayerPrefs.SetString("ANALYTICS", JsonConvert.SerializeObject(data));
-        StartAnalytics();
+        Relaunch(data);
         Assert.Equal(new[] { "session_start" }, Types(Events()));
     }
 

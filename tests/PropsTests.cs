@@ -192,8 +192,9 @@ public class PropsTests : GameTest
     {
         DelayPhysics prop = EngineHost.Build<DelayPhysics>("Crate", d =>
         {
-            Set(d, "m_Rigidbody", d.gameObject.AddComponent<Rigidbody2D>());
-            d.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            Rigidbody2D own = d.gameObject.AddComponent<Rigidbody2D>();
+            own.bodyType = RigidbodyType2D.Kinematic;
+            Set(d, "m_Rigidbody", own);
             d.transform.eulerAngles = new Vector3(0f, 0f, 20f);
         }, "m_Trans");
         Rigidbody2D body = prop.GetComponent<Rigidbody2D>();
